@@ -1,0 +1,74 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Fills in the result texts from GameResult and goes back to the previous scene on release.
+/// </summary>
+public class WinScreen : MonoBehaviour
+{
+    // Use this for initialization
+    void Start()
+    {
+        TextMesh[] cots = GetComponentsInChildren<TextMesh>();
+        for (int i = 0; i < cots.Length; i++)
+        {
+            if (cots[i].name == "PowerUnlockText")
+            {
+                // An unlockedPower of 0 or less means nothing was unlocked, so the text is left
+                // empty.
+                if (GameResult.unlockedPower > 0)
+                {
+                    cots[i].text = PowerInfo.getPowerName(GameResult.unlockedPower) + " super power unlocked!";
+                }
+                else {
+                    cots[i].text = "";
+                }
+            }
+            if (cots[i].name == "ScoreRed")
+            {
+                cots[i].text = GameResult.scoreRed.ToString();
+            }
+            if (cots[i].name == "ScoreBlue")
+            {
+                cots[i].text = GameResult.scoreBlue.ToString();
+            }
+            if (cots[i].name == "RewardText")
+            {
+                cots[i].text = "You've won " + GameResult.goldValue + " golds from this match!";
+            }
+        }
+
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        if (Application.platform == RuntimePlatform.Android)
+        {
+            if (Input.touchCount > 0)
+            {
+                if (Input.GetTouch(0).phase == TouchPhase.Began)
+                {
+
+                }
+                else if (Input.GetTouch(0).phase == TouchPhase.Ended)
+                {
+                    // Pops the scene stack on every release, so it must not be empty while this
+                    // screen is up.
+                    SceneManager.LoadScene(GeneralData.Scenes.Pop());
+                }
+            }
+        }
+        if (Application.platform == RuntimePlatform.WindowsEditor)
+        {
+            if (Input.GetMouseButtonDown(0))
+            {
+
+            }
+            if (Input.GetMouseButtonUp(0))
+            {
+                SceneManager.LoadScene(GeneralData.Scenes.Pop());
+            }
+        }
+    }
+}
