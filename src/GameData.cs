@@ -4,6 +4,14 @@ using System.Collections.Generic;
 
 public class GameData {
 
+	/// <summary>
+	/// AI levels, as SinglePlayerGameSettingsMenu.getDifficultyName names them.
+	/// </summary>
+	public const int DIFFICULTY_EASY = 1;
+	public const int DIFFICULTY_MEDIUM = 2;
+	public const int DIFFICULTY_HARD = 3;
+	public const int DIFFICULTY_EXTREME = 4;
+
 
 	/// <summary>
 	/// Seeds defaults only for missing keys, so it can run on every launch without erasing

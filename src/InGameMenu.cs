@@ -88,7 +88,7 @@ public class InGameMenu : SoundSource
 				// The game is saved before the scene switch.
 				PGSGeneral.saveGame();
                 // Returns to the scene taken from the top of the GeneralData.Scenes stack.
-                SceneManager.LoadScene(GeneralData.Scenes.Pop());
+                SceneManager.LoadScene((string)GeneralData.Scenes.Pop());
 				break;
 			case "ButtonYes" :
 				// Only the ButtonYes that is a direct child of this menu closes it.

@@ -5,7 +5,7 @@ using UnityEngine.Advertisements;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using ELVERELPhysicsEngine;
+using static ELVERELPhysicsEngine;
 
 /// <summary>
 /// A single playable piece: handles its own drag-to-aim input, draws the shared aim arrow while
@@ -413,7 +413,7 @@ public class Player : SoundSource
     {
         // FXSoundVolume 0..10 gives 0..1, times half the energy.
         audioSource.volume = (PlayerPrefs.GetInt("FXSoundVolume", 5) * 0.1f) * (energy / 2);
-        audioSource.clip = ball.GetPHP();
+        audioSource.clip = (AudioClip)ball.GetPHP();
         audioSource.Play();
     }
 

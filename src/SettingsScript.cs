@@ -85,7 +85,7 @@ public class SettingsScript : SoundSource {
 			case "ButtonBack":
 				// Returns to the scene on top of the shared scene stack, so whichever screen
 				// opened settings must have pushed itself first.
-				SceneManager.LoadScene(GeneralData.Scenes.Pop());
+				SceneManager.LoadScene((string)GeneralData.Scenes.Pop());
 				break;
 			}
 		}

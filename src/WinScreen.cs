@@ -55,7 +55,7 @@ public class WinScreen : MonoBehaviour
                 {
                     // Pops the scene stack on every release, so it must not be empty while this
                     // screen is up.
-                    SceneManager.LoadScene(GeneralData.Scenes.Pop());
+                    SceneManager.LoadScene((string)GeneralData.Scenes.Pop());
                 }
             }
         }
@@ -67,7 +67,7 @@ public class WinScreen : MonoBehaviour
             }
             if (Input.GetMouseButtonUp(0))
             {
-                SceneManager.LoadScene(GeneralData.Scenes.Pop());
+                SceneManager.LoadScene((string)GeneralData.Scenes.Pop());
             }
         }
     }
