@@ -318,7 +318,6 @@ public static class Scenes
         GameObject ball = Obj("Ball", null, 0, 0, -5, "Ball");
         Script<Ball>(ball, null);
         Body(ball, "MainEngine", 0.25f, 0.5f, 1.2f).rotate = true;
-        ball.AddComponent<CircleCollider2D>().radius = 0.25f;
         ball.AddComponent<SpriteRenderer>();
         ball.AddComponent<TrailRenderer>();
         Obj("BallModel", ball.transform, 0, 0).AddComponent<Rigidbody>();

@@ -88,6 +88,7 @@ public class AIScript : SoundSource
 		selfScore = Resources.LoadAll ("Voices/" + GameStartSettings.AILevel + "/SelfScore", typeof(AudioClip));
 		superPower = Resources.LoadAll ("Voices/" + GameStartSettings.AILevel + "/SuperPower", typeof(AudioClip));
 
+		GetComponent<PhysicsComponent>().handler = collisionHandler;
 		GetComponent<PhysicsComponent>().physicsUpdate = physicsUpdate;
         GetComponent<PhysicsComponent>().rigidBodySavedHandler = setRigidbodyIndex;
 	}
@@ -161,6 +162,7 @@ public class AIScript : SoundSource
 	public void play(List<Player> p1Pos, List<Player> p2Pos, Vector3 ballPos, Quaternion ballRotation, bool firstTurn, bool turnP1, int powerP1, int powerP2)
 	{
 		sayOnce = true;
+		cancel = false;
 		this.turnP1 = turnP1;
 		ball.lockState ();
 		p1PlayersOrigin.Clear ();
@@ -598,7 +600,7 @@ public class AIScript : SoundSource
 		ball.unlockState ();
 		cancel = true;
 		// -1 marks that no shot was chosen; cancel stays set, so playNext does nothing until
-		// something else clears it.
+		// the next turn's play clears it.
 		bestPlayer = -1;
 	}
 

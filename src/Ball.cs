@@ -1166,6 +1166,7 @@ public class Ball : SoundSource {
         yield return new WaitForSeconds (3f);
         if (MainMenuScript.interstitial != null && MainMenuScript.interstitial.IsLoaded ()) {
             MainMenuScript.interstitial.Show ();
+            MainMenuScript.RequestInterstitial ();
         }
 
         // Save Firebase Analytics

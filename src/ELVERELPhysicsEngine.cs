@@ -104,9 +104,8 @@ public class ELVERELPhysicsEngine : MonoBehaviour
         {
             RigidBodyState currentState = states[stateIndex][objectIndex];
             // This is the velocity lost to drag over extraTime, using the same formula as one step
-            // of calculate, but divided by drag instead of multiplied, so extrapolated states do
-            // not match what the simulation would produce.
-            Vector2 velocity = (currentState.velocity / objects[objectIndex].component.drag) * extraTime;
+            // of calculate.
+            Vector2 velocity = (currentState.velocity * objects[objectIndex].component.drag) * extraTime;
             // Averaging the start and end velocity, as in calculate, gives the distance covered
             // while slowing down.
             Vector2 displacement = (currentState.velocity - velocity / 2f) * extraTime;

@@ -45,6 +45,38 @@ static class App
         EngineHost.Wait(0.2f);
     }
 
+    /// <summary>A match as power choosing starts it after a launch: settings set, the opening
+    /// screen pushed, then the Game scene; returns once P1 may shoot.</summary>
+    public static Ball StartMatch(bool againstAI, int goalLimit = 2, int turnTime = 20, int level = 2, int[] p1Powers = null, int[] p2Powers = null)
+    {
+        GameStartSettings.isP1AI = false;
+        GameStartSettings.isP2AI = againstAI;
+        GameStartSettings.goalLimit = goalLimit;
+        GameStartSettings.turnTime = turnTime;
+        GameStartSettings.AILevel = level;
+        GameStartSettings.p1Powers = p1Powers ?? new int[3];
+        GameStartSettings.p2Powers = p2Powers ?? new int[3];
+        GeneralData.Scenes.Push("SinglePlayer");
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Game");
+        Wait(0.1f);
+        Ball ball = Find<Ball>("Ball");
+        WaitUntil(() => Turn(ball, true));
+        return ball;
+    }
+
+    /// <summary>Whether the given side may shoot now.</summary>
+    public static bool Turn(Ball ball, bool p1) => ball.turnP1 == p1 && Find<Player>(p1 ? "Red1" : "Blue1").playEnabled;
+
+    public static void WaitUntil(Func<bool> condition, float seconds = 15)
+    {
+        float end = Time.realtimeSinceStartup + seconds;
+        while (!condition())
+        {
+            Assert.True(Time.realtimeSinceStartup < end, "timed out");
+            EngineHost.Frame();
+        }
+    }
+
     public static string Scene => EngineHost.ActiveScene;
 
     public static GameObject Find(string name) => EngineHost.Live.First(o => o.name == name);
