@@ -111,3 +111,122 @@ public class PhysicsEngineTests
         Assert.InRange(walled.position.x, 0, 1.9f);
     }
 }
+
+public class GoalTests
+{
+    /// <summary>The ball put in the right goal, then a gentle shot lets the turn play out.</summary>
+    static void ScoreRight(string piece, float dx = -0.5f)
+    {
+        App.Find("Ball").transform.position = new Vector3(7.2f, 0.5f, -5);
+        App.Drag(piece, dx, 0);
+    }
+
+    [Fact]
+    public void AFirstShotGoalIsAFaultAndALaterOneScoresThenTheConcedingSideKicksOff()
+    {
+        App.Start();
+        Ball ball = App.StartMatch(false, goalLimit: 2);
+        GeneralData.Scenes.Clear();
+        GeneralData.Scenes.Push("Multiplayer");
+        ScoreRight("Red1");
+        App.Wait(0.5f);
+        Assert.Equal("0", App.Text("ScoreP1"));
+        Assert.True(App.Logged("FaultTrigger"));
+        App.WaitUntil(() => App.Turn(ball, false));
+        Assert.Equal(Vector2.zero, (Vector2)App.Find("Ball").transform.position);
+
+        App.Drag("Blue1", 0.5f, 0);
+        App.WaitUntil(() => App.Turn(ball, true));
+        ScoreRight("Red1");
+        App.Wait(0.5f);
+        Assert.Equal("1", App.Text("ScoreP1"));
+        Assert.True(App.Logged("GoalTrigger"));
+        App.WaitUntil(() => App.Turn(ball, false));
+
+        App.Drag("Blue1", 0.5f, 0);
+        App.WaitUntil(() => App.Turn(ball, true));
+        ScoreRight("Red1");
+        App.WaitUntil(() => App.Scene == "Multiplayer", 6);
+        Assert.Equal(0, GameData.getWins(2) + GameData.getLoses(2));
+    }
+
+    [Fact]
+    public void WinningAgainstTheAIRecordsPaysSavesAndShowsTheWinScreen()
+    {
+        App.Start();
+        GameData.setGoldValue(100);
+        Ball ball = App.StartMatch(true, goalLimit: 2, level: 3);
+        App.Drag("Red1", -0.5f, 0);
+        for (int goal = 0; goal < 2; goal++)
+        {
+            App.WaitUntil(() => App.Turn(ball, true), 30);
+            ScoreRight("Red1");
+        }
+        App.WaitUntil(() => App.Scene == "WinScreen", 8);
+        int conceded = GameResult.scoreBlue;
+        Assert.Equal(1, GameData.getWins(3));
+        Assert.Equal(2, GameData.getGoalsScored(3));
+        Assert.Equal(conceded, GameData.getGoalsConceded(3));
+        Assert.Equal(100 + 3 * 2 * 50, GameData.getGoldValue());
+        Assert.True(App.Logged("ad: interstitial shown"));
+        Assert.True(MainMenuScript.interstitial.IsLoaded());
+        Assert.True(App.Logged("analytics: matches total=1 won=1 lost=0"));
+
+        App.Wait(0.1f);
+        Assert.Equal("2", App.Text("ScoreRed"));
+        Assert.Equal(conceded.ToString(), App.Text("ScoreBlue"));
+        Assert.Equal("You've won 300 golds from this match!", App.Text("RewardText"));
+        Assert.Equal("", App.Text("PowerUnlockText"));
+        App.Tap("WinScreen");
+        Assert.Equal("SinglePlayer", App.Scene);
+    }
+}
+
+public class TimerAndMenuTests
+{
+    [Fact]
+    public void TheTimerCountsDownPlaysTheTurnAtZeroAndHoldsWhilePausedInAnAITurn()
+    {
+        App.Start();
+        Ball ball = App.StartMatch(false, turnTime: 3);
+        App.Wait(0.3f);
+        Assert.Equal("3", App.Text("TurnTime"));
+        App.Wait(1);
+        Assert.Equal("2", App.Text("TurnTime"));
+        App.WaitUntil(() => App.Turn(ball, false), 4);
+
+        ball = App.StartMatch(true, turnTime: 20);
+        App.Drag("Red1", -0.5f, 0);
+        App.WaitUntil(() => App.Turn(ball, false));
+        App.Wait(0.2f);
+        string shown = App.Text("TurnTime");
+        EngineHost.Pause(true);
+        System.Threading.Thread.Sleep(2500);
+        EngineHost.Pause(false);
+        App.Wait(0.1f);
+        Assert.Equal(shown, App.Text("TurnTime"));
+    }
+
+    [Fact]
+    public void TheInGameMenuOpensClosesAndReturnsToTheMenuWithTheBannersSwapped()
+    {
+        App.Start();
+        App.StartMatch(true);
+        Assert.True(MainMenuScript.bottomBannerView.IsShown);
+        Assert.False(MainMenuScript.topBannerView.IsShown);
+        App.Tap("ButtonMenu");
+        Assert.Equal(0, App.Find("InGameMenu").transform.position.x);
+        App.Tap("InGameMenu/ButtonYes");
+        Assert.Equal(-20, App.Find("InGameMenu").transform.position.x);
+        App.Tap("ButtonMenu", "ButtonGraphicsSettings");
+        Assert.Equal(0, App.Find("GraphicsSettings").transform.position.x);
+        App.Tap("GraphicsSettings/ButtonYes");
+        Time.timeScale = 0.5f;
+        App.Tap("ButtonReturnToMainMenu");
+        Assert.Equal("SinglePlayer", App.Scene);
+        Assert.Equal(1, Time.timeScale);
+        Assert.True(MainMenuScript.topBannerView.IsShown);
+        Assert.False(MainMenuScript.bottomBannerView.IsShown);
+        Assert.True(MainMenuScript.interstitial.IsLoaded());
+    }
+}
