@@ -13,6 +13,7 @@ using UnityEngine;
 public static class Commands
 {
     const int DragFrames = 10;
+    const float LineHeight = 0.3f;
 
     public static void Main(string[] args)
     {
@@ -133,23 +134,36 @@ public static class Commands
             .ToArray();
     }
 
+    static string Shown(GameObject o)
+    {
+        TextMesh mesh = o.GetComponent<TextMesh>();
+        MeshRenderer renderer = o.GetComponent<MeshRenderer>();
+        UnityEngine.UI.Text text = o.GetComponent<UnityEngine.UI.Text>();
+        return mesh != null && (renderer == null || renderer.enabled) ? mesh.text : text != null && text.enabled ? text.text : null;
+    }
+
+    /// <summary>The object's name, led by its parent's where another on screen has the same.</summary>
+    static string Name(Transform t, System.Collections.Generic.IEnumerable<Transform> shown)
+    {
+        return shown.Count(s => s.name == t.name) > 1 && t.parent != null ? t.parent.name + "/" + t.name : t.name;
+    }
+
     /// <summary>Prints and returns what is on screen: texts, what can be tapped and, during a
     /// match, where the ball and each piece stand.</summary>
     public static string Screen()
     {
         var screen = new StringBuilder("== " + EngineHost.ActiveScene + " ==\n");
-        foreach (GameObject o in EngineHost.Live.Where(o => OnScreen(o.transform.position)))
+        var texts = EngineHost.Live.Select(o => (o.transform, text: Shown(o))).Where(t => !string.IsNullOrEmpty(t.text)).ToArray();
+        foreach (var (transform, text) in texts)
         {
-            TextMesh mesh = o.GetComponent<TextMesh>();
-            MeshRenderer renderer = o.GetComponent<MeshRenderer>();
-            UnityEngine.UI.Text text = o.GetComponent<UnityEngine.UI.Text>();
-            string shown = mesh != null && (renderer == null || renderer.enabled) ? mesh.text : text != null && text.enabled ? text.text : null;
-            if (!string.IsNullOrEmpty(shown))
-                screen.Append("  " + o.name + ": " + shown.Replace("\t", " ").Replace("\n", " | ") + "\n");
+            // Lines stand LineHeight apart below the text's position; those in view are shown.
+            string[] lines = text.Split('\n');
+            string visible = string.Join(" | ", lines.Where((line, i) => OnScreen(transform.position - new Vector3(0, i * LineHeight))).Select(l => l.Replace("\t", " ").Trim()));
+            if (lines.Any(l => l.Trim() != "") && visible.Replace("|", "").Trim() != "")
+                screen.Append("  " + Name(transform, texts.Select(t => t.transform)) + ": " + visible + "\n");
         }
         Collider2D[] tappable = Tappable();
-        screen.Append("  tap: " + string.Join(", ", tappable.Select(c =>
-            tappable.Count(d => d.name == c.name) > 1 && c.transform.parent != null ? c.transform.parent.name + "/" + c.name : c.name)) + "\n");
+        screen.Append("  tap: " + string.Join(", ", tappable.Select(c => Name(c.transform, tappable.Select(d => d.transform)))) + "\n");
         GameObject ball = GameObject.FindGameObjectWithTag("Ball");
         if (ball != null)
         {
