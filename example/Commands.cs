@@ -164,15 +164,10 @@ public static class Commands
         }
         Collider2D[] tappable = Tappable();
         screen.Append("  tap: " + string.Join(", ", tappable.Select(c => Name(c.transform, tappable.Select(d => d.transform)))) + "\n");
-        GameObject ball = GameObject.FindGameObjectWithTag("Ball");
-        if (ball != null)
-        {
-            screen.Append("  field: Ball " + (Vector2)ball.transform.position);
-            foreach (string tag in new[] { "Player1", "Player2" })
-                foreach (GameObject piece in GameObject.FindGameObjectsWithTag(tag).OrderBy(p => p.name))
-                    screen.Append(", " + piece.name + " " + (Vector2)piece.transform.position);
-            screen.Append("\n");
-        }
+        // Where the ball and the pieces stand, in a match and in the formation editor.
+        GameObject[] pieces = EngineHost.Live.Where(o => o.tag == "Ball" || System.Text.RegularExpressions.Regex.IsMatch(o.name, "^(Red|Blue)[1-5]$")).ToArray();
+        if (pieces.Length > 0)
+            screen.Append("  field: " + string.Join(", ", pieces.Select(p => p.name + " " + (Vector2)p.transform.position)) + "\n");
         string result = screen.ToString().TrimEnd('\n');
         EngineHost.Write(result);
         return result;

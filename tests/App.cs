@@ -67,6 +67,12 @@ static class App
     /// <summary>Whether the given side may shoot now.</summary>
     public static bool Turn(Ball ball, bool p1) => ball.turnP1 == p1 && Find<Player>(p1 ? "Red1" : "Blue1").playEnabled;
 
+    public static void Near(Vector2 expected, Vector2 actual)
+    {
+        Assert.Equal(expected.x, actual.x, 3);
+        Assert.Equal(expected.y, actual.y, 3);
+    }
+
     public static void WaitUntil(Func<bool> condition, float seconds = 15)
     {
         float end = Time.realtimeSinceStartup + seconds;
