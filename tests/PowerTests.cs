@@ -22,6 +22,20 @@ public class AITests
     }
 
     [Fact]
+    public void AnAITurnWhoseTimeRunsOutIsCancelledAndTheNextOneIsPlayed()
+    {
+        App.Start();
+        Ball ball = App.StartMatch(true);
+        App.Drag("Red1", -0.5f, 0);
+        App.WaitUntil(() => App.Turn(ball, false));
+        ball.timeUp();
+        App.WaitUntil(() => App.Turn(ball, true));
+        Assert.False(App.Logged(" Best: "));
+        App.Drag("Red1", 0.5f, 0);
+        App.WaitUntil(() => App.Logged(" Best: "));
+    }
+
+    [Fact]
     public void TheAIScoresAGoalAboveAnyOtherEndAndItsBallTakesTheKidnapperPower()
     {
         App.Start();
