@@ -155,7 +155,10 @@ public class GoalTests
     {
         App.Start();
         GameData.setGoldValue(100);
+        GameData.setPowerUpState(5, 2);
         Ball ball = App.StartMatch(true, goalLimit: 2, level: 3);
+        GameStartSettings.playForPower = true;
+        GameStartSettings.powerToGain = 5;
         App.Drag("Red1", -0.5f, 0);
         for (int goal = 0; goal < 2; goal++)
         {
@@ -176,7 +179,8 @@ public class GoalTests
         Assert.Equal("2", App.Text("ScoreRed"));
         Assert.Equal(conceded.ToString(), App.Text("ScoreBlue"));
         Assert.Equal("You've won 300 golds from this match!", App.Text("RewardText"));
-        Assert.Equal("", App.Text("PowerUnlockText"));
+        Assert.Equal(3, GameData.getPowerUpState(5));
+        Assert.Equal("Regroup super power unlocked!", App.Text("PowerUnlockText"));
         App.Tap("WinScreen");
         Assert.Equal("SinglePlayer", App.Scene);
     }
