@@ -22,6 +22,11 @@ public class SoundAndGraphicsTests
         Assert.Equal("10", App.Text("TextMusic"));
         App.Tap("SoundSettings/ButtonYes");
         Assert.Equal(-20, App.Find("SoundSettings").transform.position.x);
+        App.Tap("ButtonBack");
+        Assert.Equal(1, App.Find<AudioSource>("MusicPlayer").volume, 3);
+        PlayerPrefs.SetInt("MusicSoundVolume", 6);
+        SoundSource.notifyAll();
+        Assert.Equal(0.6f, App.Find<AudioSource>("MusicPlayer").volume, 3);
 
         App.StartMatch(true);
         App.Tap("ButtonMenu", "ButtonSoundSettings", "ButtonGameFX/ButtonLeft");
