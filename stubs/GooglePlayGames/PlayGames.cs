@@ -116,19 +116,11 @@ namespace GooglePlayGames.BasicApi
 
     public class PlayGamesClientConfiguration
     {
-        public bool SavedGamesEnabled { get; private set; }
-
         public class Builder
         {
-            readonly PlayGamesClientConfiguration configuration = new PlayGamesClientConfiguration();
+            public Builder EnableSavedGames() => this;
 
-            public Builder EnableSavedGames()
-            {
-                configuration.SavedGamesEnabled = true;
-                return this;
-            }
-
-            public PlayGamesClientConfiguration Build() => configuration;
+            public PlayGamesClientConfiguration Build() => new PlayGamesClientConfiguration();
         }
     }
 }

@@ -162,14 +162,11 @@ namespace UnityEngine
             if (worldPositionStays) position = world;
         }
 
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
-
         public void Rotate(Vector3 eulerAngles)
         {
             Quaternion current = rotation;
             if (current.x == 0 && current.y == 0 && current.z == 0 && current.w == 0) current = Quaternion.identity;
-            rotation = current * Quaternion.Euler(eulerAngles);
+            rotation = current * Quaternion.Euler(eulerAngles.x, eulerAngles.y, eulerAngles.z);
         }
     }
 
