@@ -128,16 +128,25 @@ public static class Scenes
         info.transform.localPosition = new Vector3(-20, 0, -2);
     }
 
+    /// <summary>What both power detail panels show: icon, title, text, state, and a Buttons
+    /// row holding Yes.</summary>
+    static Transform PowerDetails(Transform info, float yesX)
+    {
+        Obj("PowerIcon", info, -3, 1.5f).AddComponent<SpriteRenderer>();
+        Label("PowerTitle", info, 0, 3.3f);
+        UIText("PowerInfo", info, 1, 1.5f);
+        UIText("PowerState", info, 0, -0.5f);
+        Transform buttons = Obj("Buttons", info, 0, 0).transform;
+        Button("ButtonYes", buttons, yesX, -3.2f, 1.6f, 0.6f);
+        return buttons;
+    }
+
     /// <summary>The details of one power; the store's version has the price and Buy.</summary>
     static GameObject PowerChooseInfoPanel(Transform parent, bool store)
     {
         GameObject info = Obj("PowerChooseInfoMenu", parent, 0, 0);
         info.AddComponent<PowerChooseInfo>();
-        Obj("PowerIcon", info.transform, -3, 1.5f).AddComponent<SpriteRenderer>();
-        Label("PowerTitle", info.transform, 0, 3.3f);
-        UIText("PowerInfo", info.transform, 1, 1.5f);
-        UIText("PowerState", info.transform, 0, -0.5f);
-        Button("ButtonYes", Obj("Buttons", info.transform, 0, 0).transform, 0, -3.2f, 1.6f, 0.6f);
+        PowerDetails(info.transform, 0);
         if (store)
         {
             Obj("Gold", info.transform, -1.2f, -1.6f).AddComponent<SpriteRenderer>();
@@ -290,13 +299,7 @@ public static class Scenes
 
         GameObject info = Obj("PowerInfoMenu", null, -20, 0, -3, "Menu");
         info.AddComponent<PowerInfo>();
-        Obj("PowerIcon", info.transform, -3, 1.5f).AddComponent<SpriteRenderer>();
-        Label("PowerTitle", info.transform, 0, 3.3f);
-        UIText("PowerInfo", info.transform, 1, 1.5f);
-        UIText("PowerState", info.transform, 0, -0.5f);
-        Transform buttons = Obj("Buttons", info.transform, 0, 0).transform;
-        Button("ButtonYes", buttons, 1.5f, -3.2f, 1.6f, 0.6f);
-        Button("ButtonNo", buttons, -1.5f, -3.2f, 1.6f, 0.6f);
+        Button("ButtonNo", PowerDetails(info.transform, 1.5f), -1.5f, -3.2f, 1.6f, 0.6f);
         PowerChooseMenu(true, -5);
     }
 
