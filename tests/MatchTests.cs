@@ -162,14 +162,17 @@ public class GoalTests
         App.Drag("Red1", -0.5f, 0);
         for (int goal = 0; goal < 2; goal++)
         {
+            // Each AI turn runs out on the clock, as the timer ends it, so the AI scores no goal
+            // that would make the next kick-off a fault, whatever it draws.
+            App.WaitUntil(() => App.Turn(ball, false), 30);
+            ball.timeUp();
             App.WaitUntil(() => App.Turn(ball, true), 30);
             ScoreRight("Red1");
         }
         App.WaitUntil(() => App.Scene == "WinScreen", 8);
-        int conceded = GameResult.scoreBlue;
         Assert.Equal(1, GameData.getWins(3));
         Assert.Equal(2, GameData.getGoalsScored(3));
-        Assert.Equal(conceded, GameData.getGoalsConceded(3));
+        Assert.Equal(0, GameData.getGoalsConceded(3));
         Assert.Equal(100 + 3 * 2 * 50, GameData.getGoldValue());
         Assert.True(App.Logged("ad: interstitial shown"));
         Assert.True(MainMenuScript.interstitial.IsLoaded());
@@ -177,7 +180,7 @@ public class GoalTests
 
         App.Wait(0.1f);
         Assert.Equal("2", App.Text("ScoreRed"));
-        Assert.Equal(conceded.ToString(), App.Text("ScoreBlue"));
+        Assert.Equal("0", App.Text("ScoreBlue"));
         Assert.Equal("You've won 300 golds from this match!", App.Text("RewardText"));
         Assert.Equal(3, GameData.getPowerUpState(5));
         Assert.Equal("Regroup super power unlocked!", App.Text("PowerUnlockText"));

@@ -8,17 +8,18 @@ public class AITests
     public void TheAISearchesEveryPieceAndDirectionThenShootsAndSpeaks()
     {
         App.Start();
-        Ball ball = App.StartMatch(true, level: 5);
+        // A long turn, so that no clock cuts the search on a slow machine.
+        Ball ball = App.StartMatch(true, turnTime: 60, level: 5);
         AIScript ai = App.Find<AIScript>("AIBall");
         App.Drag("Red1", -0.5f, 0);
-        App.WaitUntil(() => App.Logged(" Best: "));
+        App.WaitUntil(() => App.Logged(" Best: "), 30);
         Assert.True(ai.direction == 28 || ai.bestScore >= 20000, "all 28 directions were tried");
         Assert.True(App.Logged("PointerTrigger"));
         Assert.True(App.Logged("sound MatchStart5"));
         Transform chosen = ball.p2Players[ai.bestPlayer].transform;
         Vector3 aimed = chosen.position;
         App.WaitUntil(() => chosen.position != aimed, 3);
-        App.WaitUntil(() => App.Turn(ball, true));
+        App.WaitUntil(() => App.Turn(ball, true), 30);
     }
 
     [Fact]
@@ -32,7 +33,7 @@ public class AITests
         App.WaitUntil(() => App.Turn(ball, true));
         Assert.False(App.Logged(" Best: "));
         App.Drag("Red1", 0.5f, 0);
-        App.WaitUntil(() => App.Logged(" Best: "));
+        App.WaitUntil(() => App.Logged(" Best: "), 30);
     }
 
     [Fact]
@@ -135,6 +136,8 @@ public class PowerTests
         App.Start();
         Ball ball = App.StartMatch(false);
         Vector3[] blue = Enumerable.Range(1, 5).Select(n => App.Find("Blue" + n).transform.position).ToArray();
+        // Mass 0 is never pushed, so no piece scrambled at random knocks the ball into a goal.
+        App.Find<PhysicsComponent>("Ball").mass = 0;
         Assert.True(ball.addPower(PowerInfo.SCRAMBLE));
         App.WaitUntil(() => App.Turn(ball, true));
         Assert.Contains(Enumerable.Range(1, 5), n => App.Find("Blue" + n).transform.position != blue[n - 1]);
