@@ -67,6 +67,17 @@ static class App
     /// <summary>Whether the given side may shoot now.</summary>
     public static bool Turn(Ball ball, bool p1) => ball.turnP1 == p1 && Find<Player>(p1 ? "Red1" : "Blue1").playEnabled;
 
+    /// <summary>Passes the turn by running the clock out, as the timer does.</summary>
+    public static void Pass(Ball ball, int turns)
+    {
+        for (int i = 0; i < turns; i++)
+        {
+            bool next = !ball.turnP1;
+            ball.timeUp();
+            WaitUntil(() => Turn(ball, next));
+        }
+    }
+
     public static void Near(Vector2 expected, Vector2 actual)
     {
         Assert.Equal(expected.x, actual.x, 3);

@@ -165,8 +165,7 @@ public class GoalTests
             // Each AI turn runs out on the clock, as the timer ends it, so the AI scores no goal
             // that would make the next kick-off a fault, whatever it draws.
             App.WaitUntil(() => App.Turn(ball, false), 30);
-            ball.timeUp();
-            App.WaitUntil(() => App.Turn(ball, true), 30);
+            App.Pass(ball, 1);
             ScoreRight("Red1");
         }
         App.WaitUntil(() => App.Scene == "WinScreen", 8);

@@ -29,8 +29,7 @@ public class AITests
         Ball ball = App.StartMatch(true);
         App.Drag("Red1", -0.5f, 0);
         App.WaitUntil(() => App.Turn(ball, false));
-        ball.timeUp();
-        App.WaitUntil(() => App.Turn(ball, true));
+        App.Pass(ball, 1);
         Assert.False(App.Logged(" Best: "));
         App.Drag("Red1", 0.5f, 0);
         App.WaitUntil(() => App.Logged(" Best: "), 30);
@@ -85,17 +84,6 @@ public class PowerTests
         Assert.Equal(0, GameData.getSuperPowerUsed(8));
     }
 
-    /// <summary>Passes the turn by running the clock out, as the timer does.</summary>
-    static void Pass(Ball ball, int turns)
-    {
-        for (int i = 0; i < turns; i++)
-        {
-            bool next = !ball.turnP1;
-            ball.timeUp();
-            App.WaitUntil(() => App.Turn(ball, next));
-        }
-    }
-
     [Fact]
     public void SizeAndGoalPowersLastTwoOfTheOwnersTurnsThenAreUndone()
     {
@@ -106,27 +94,27 @@ public class PowerTests
         Assert.Equal(2.25f, App.Find<PhysicsComponent>("Red3").mass, 3);
         Assert.False(ball.addPower(PowerInfo.BIGGER_GOAL));
         App.WaitUntil(() => App.Turn(ball, true));
-        Pass(ball, 1);
+        App.Pass(ball, 1);
         Assert.True(ball.addPower(PowerInfo.SMALLER_GOAL));
         Assert.Equal(0.75f, ball.rightGoalUpperBoundVector().y, 3);
-        Pass(ball, 1);
+        App.Pass(ball, 1);
         Assert.False(ball.addPower(PowerInfo.BIGGER_GOAL));
         Assert.Equal(1.5f, Scale("Red3"), 3);
-        Pass(ball, 2);
+        App.Pass(ball, 2);
         Assert.Equal(1, Scale("Red3"), 3);
         Assert.Equal(1, App.Find<PhysicsComponent>("Red3").mass, 3);
-        Pass(ball, 1);
+        App.Pass(ball, 1);
         Assert.Equal(1.5f, ball.rightGoalUpperBoundVector().y, 3);
         Assert.Equal(1, App.Find("RightGoal").transform.localScale.y, 3);
 
         Assert.True(ball.addPower(PowerInfo.HALFLING));
         Assert.Equal(1 / 1.5f, Scale("Red3"), 3);
-        Pass(ball, 1);
+        App.Pass(ball, 1);
         Assert.True(ball.addPower(PowerInfo.BIGGER_GOAL));
         Assert.Equal(2.25f, ball.rightGoalUpperBoundVector().y, 3);
-        Pass(ball, 3);
+        App.Pass(ball, 3);
         Assert.Equal(1, Scale("Red3"), 3);
-        Pass(ball, 1);
+        App.Pass(ball, 1);
         Assert.Equal(1.5f, ball.rightGoalUpperBoundVector().y, 3);
     }
 
@@ -142,14 +130,14 @@ public class PowerTests
         App.WaitUntil(() => App.Turn(ball, true));
         Assert.Contains(Enumerable.Range(1, 5), n => App.Find("Blue" + n).transform.position != blue[n - 1]);
         App.Find("Red3").transform.position = new Vector3(-2, -2, -5);
-        Pass(ball, 2);
+        App.Pass(ball, 2);
         Assert.True(ball.addPower(PowerInfo.REGROUP));
         Assert.Equal(Formations.getFormaton(2)[2], App.Find("Red3").transform.position);
-        Pass(ball, 2);
+        App.Pass(ball, 2);
 
         Assert.True(ball.addPower(PowerInfo.SLEEP));
         Assert.Equal(2, ball.p2PlayersCanceled.Count);
-        Pass(ball, 2);
+        App.Pass(ball, 2);
         Assert.Empty(ball.p2PlayersCanceled);
         Assert.DoesNotContain(ball.p2Players, p => p.canceled);
 
@@ -157,17 +145,17 @@ public class PowerTests
         Player gone = ball.p2PlayersGone.Single();
         Assert.False(gone.GetComponent<SpriteRenderer>().enabled);
         Assert.True(gone.GetComponent<PhysicsComponent>().disabled);
-        Pass(ball, 4);
+        App.Pass(ball, 4);
         Assert.True(gone.GetComponent<SpriteRenderer>().enabled);
         Assert.False(gone.GetComponent<PhysicsComponent>().disabled);
 
         Assert.True(ball.addPower(PowerInfo.MIND_CONTROL));
         App.WaitUntil(() => App.Turn(ball, true));
         Assert.All(ball.p2Players, p => Assert.True(p.playEnabled));
-        Pass(ball, 2);
+        App.Pass(ball, 2);
         Assert.True(ball.addPower(PowerInfo.TIME_UP));
         App.WaitUntil(() => App.Turn(ball, true));
-        Pass(ball, 1);
+        App.Pass(ball, 1);
         Assert.Equal("10", App.Text("TurnTime"));
     }
 }
