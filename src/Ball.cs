@@ -1782,8 +1782,9 @@ public class Ball : SoundSource {
             2.8125f, -2.8125f, 8.4375f, -8.4375f, 16.875f, -16.875f, 33.75f, -33.75f,
             67.5f, -67.5f, 112.5f, -112.5f, 157.5f, -157.5f};
         // v points from the chosen piece to the ball and is then normalised, so the direction
-        // table gives angles relative to a straight shot at the ball.
-        Vector3 v = transform.position - (turnP1 ? p1Players [player].transform.position : p2Players [player].transform.position);
+        // table gives angles relative to a straight shot at the ball. Indices 5 to 9 aim from the
+        // opponent's piece of index minus 5.
+        Vector3 v = transform.position - (player >= 5 ? (turnP1 ? p2Players [player - 5] : p1Players [player - 5]) : (turnP1 ? p1Players [player] : p2Players [player])).transform.position;
         v = v / Vector3.Distance (Vector3.zero, v);
         // AIError is indexed by AILevel - 1, so AILevel must be between 1 and 5. The aim offset in
         // degrees is random * power * AIError. At level 1 with power 3 the offset can reach ±24

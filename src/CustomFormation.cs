@@ -51,6 +51,9 @@ public class CustomFormation : SoundSource {
 
 										CheckTouch (Input.GetTouch (0).position, "ended");
 
+								} else if (Input.GetTouch (0).phase == TouchPhase.Canceled) {
+										// A touch the system cancels drops the piece where it is.
+										touchedIndex = -1;
 								}
 						}
 				} else if (Application.platform == RuntimePlatform.WindowsEditor) {

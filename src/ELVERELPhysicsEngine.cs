@@ -122,9 +122,8 @@ public class ELVERELPhysicsEngine : MonoBehaviour
         if (objects[index].component.disabled)
             return;
 
-        // The index is appended with no duplicate check, so calling this twice before a shot lists
-        // the body twice in movingObjects.
-        addToMovingObjects(index);
+        if (movingObjects.IndexOf(index) < 0)
+            addToMovingObjects(index);
 
         objects[index].velocity = velocity;
     }
@@ -224,9 +223,10 @@ public class ELVERELPhysicsEngine : MonoBehaviour
                     for (int j = 0; j < objects.Count; j++)
                     {
                         // Pairs are skipped when j is listed after i in movingObjects, because
-                        // that body already tested against this one earlier in the same pass.
+                        // that body already tested against this one earlier in the same pass. If
+                        // this body has just been taken off the list, those entries start at i.
                         // Bodies at rest are never skipped, so a moving body can hit them.
-                        if (j == obj1Index || movingObjects.IndexOf(j) > i || objects[j].component.disabled)
+                        if (j == obj1Index || movingObjects.IndexOf(j) >= i || objects[j].component.disabled)
                             continue;
 
                         // The handlers run on the worker thread, so they must not call the Unity
@@ -595,8 +595,7 @@ public class ELVERELPhysicsEngine : MonoBehaviour
             e = cm.o2.component.bounciness;
 
         float invMass1;
-        // Mass 0 means infinite mass (it is never pushed). If both masses are 0, the division
-        // below is by zero.
+        // Mass 0 means infinite mass (it is never pushed). Two such bodies push neither.
         if (cm.o1.component.mass == 0)
             invMass1 = 0;
         else
@@ -608,6 +607,8 @@ public class ELVERELPhysicsEngine : MonoBehaviour
         else
             invMass2 = 1 / cm.o2.component.mass;
 
+        if (invMass1 + invMass2 == 0)
+            return;
         float j = -(1 + e) * velAlongNormal;
         j /= invMass1 + invMass2;
 
@@ -653,14 +654,15 @@ public class ELVERELPhysicsEngine : MonoBehaviour
         float e = 0.8f;
 
         float invMass1;
+        // The mass cancels out against an immovable border, so a body of mass 0 bounces as one of
+        // mass 1 does.
         if (am.o1.component.mass == 0)
-            invMass1 = 0;
+            invMass1 = 1;
         else
             invMass1 = 1 / am.o1.component.mass;
 
         float j = -(1 + e) * velAlongNormal;
-        // The border acts as immovable, so only the body's inverse mass is used. For a body with
-        // mass 0 this divides by zero.
+        // The border acts as immovable, so only the body's inverse mass is used.
         j /= invMass1;
 
         Vector2 impulse = j * am.normal;

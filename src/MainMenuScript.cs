@@ -68,7 +68,9 @@ public class MainMenuScript : SoundSource {
         #else
             string adUnitId = "unexpected_platform";
         #endif
-        // Initialize an InterstitialAd.
+        // Initialize an InterstitialAd; the one it replaces is released first.
+        if (interstitial != null)
+            interstitial.Destroy();
         interstitial = new InterstitialAd(adUnitId);
         // Create an empty ad request.
         AdRequest request = new AdRequest.Builder().Build();

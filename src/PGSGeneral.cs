@@ -45,7 +45,8 @@ public class PGSGeneral
 				// Rewind so Deserialize starts at the first written byte.
 				mStream.Position = 0;
 				
-				Dictionary<string, int> cloudGameData = bf.Deserialize(mStream) as Dictionary<string, int>;
+				// A new slot holds no bytes and counts as an empty copy.
+				Dictionary<string, int> cloudGameData = data.Length == 0 ? new Dictionary<string, int>() : bf.Deserialize(mStream) as Dictionary<string, int>;
 				Dictionary<string, int> deviceGameData = GameData.getGameData();
 				if(!DictionaryEqual(cloudGameData, deviceGameData))
 				{
@@ -142,8 +143,8 @@ public class PGSGeneral
 	}
 
 	/// <summary>
-	/// Reads the slot as UTF-8 decimal text and commits the number back as text. Text that does not
-	/// parse is written as "0".
+	/// Reads the slot as UTF-8 decimal text and commits the number back as text. A slot that does
+	/// not parse, such as the binary save, is left as it is.
 	/// </summary>
 	public static void WriteUpdatedScore()
 	{
@@ -167,6 +168,7 @@ public class PGSGeneral
 
 				}catch (Exception) {
 					Debug.Log("(Lollygagger) Saved Game Write: convert exception");
+					return;
 				}
 				int newValue = currentValue;
 				string s = System.Convert.ToString(newValue);

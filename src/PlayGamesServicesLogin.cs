@@ -27,6 +27,7 @@ public class PlayGamesServicesLogin : MonoBehaviour {
 		isLoggingIn = true;
 		// Sets the flag first so the sign-in button stays hidden during the wait.
 		yield return new WaitForSeconds (4);
+		isLoggingIn = false;
 		if (!Social.localUser.authenticated && getLoginState()) {
 			login (true);
 		}
@@ -35,13 +36,15 @@ public class PlayGamesServicesLogin : MonoBehaviour {
 	void login(bool silent){
 		isLoggingIn = true;
 		((PlayGamesLocalUser)Social.localUser).Authenticate ((bool success) => {
-			// Cleared on failure too, so the button shows again when silent sign-in fails.
+			// Both are cleared on failure, so the button shows again when silent sign-in fails.
 			isLoggingIn = false;
 			if (success) {
 				// Saved progress is loaded only after a successful sign-in; the child
 				// SaveGameMismatch handles the result.
 				PGSGeneral.loadGame(GetComponentInChildren<SaveGameMismatch>().show);
 				setLoginState(true);
+			} else {
+				setLoginState(false);
 			}
 		}, silent);
 	}

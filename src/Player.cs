@@ -156,6 +156,8 @@ public class Player : SoundSource
                             CheckTouch(Input.GetTouch(0).position, "began");
                         else if (Input.GetTouch(0).phase == TouchPhase.Ended)
                             CheckTouch(Input.GetTouch(0).position, "ended");
+                        else if (Input.GetTouch(0).phase == TouchPhase.Canceled)
+                            resetTouchState();
                     }
                 }
 

@@ -117,6 +117,10 @@ public class PowerStoreScript : SoundSource{
 				{
 					CheckTouch(Input.GetTouch(0).position, "ended");
 				}
+				else if(Input.GetTouch(0).phase == TouchPhase.Canceled)
+				{
+					touched = false;
+				}
 			}
 			
 		}

@@ -67,6 +67,8 @@ public class PowerUpsScript : SoundSource {
 				CheckTouch (Input.GetTouch (0).position, "began");
 			} else if (Input.GetTouch (0).phase == TouchPhase.Ended) {
 				CheckTouch (Input.GetTouch (0).position, "ended");
+			} else if (Input.GetTouch (0).phase == TouchPhase.Canceled) {
+				touched = false;
 			}
 		}
 		if (Application.platform == RuntimePlatform.WindowsEditor) {
@@ -170,7 +172,7 @@ public class PowerUpsScript : SoundSource {
 				}
 			} else if (touchedObject.StartsWith("Button")) {
 				audioSource.Play();
-			} else {
+			} else if (canSlide) {
 				
 				float time2 = Time.realtimeSinceStartup;
 					// Fling speed is distance over time, e.g. 0.5 units in 0.1 s gives 5 units per

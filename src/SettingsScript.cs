@@ -77,7 +77,7 @@ public class SettingsScript : SoundSource {
 				soundSettings.transform.position = new Vector3( 0 , soundSettings.transform.position.y , soundSettings.transform.position.z );
 				break;
 			case "ButtonGraphicsSettings":
-				graphicsSettings.transform.position = new Vector3( 0 , soundSettings.transform.position.y , soundSettings.transform.position.z );
+				graphicsSettings.transform.position = new Vector3( 0 , graphicsSettings.transform.position.y , graphicsSettings.transform.position.z );
 				break;
 			case "ButtonLogOut":
 				PlayGamesServicesLogin.logout();

@@ -178,6 +178,10 @@ public class Statistics : MonoBehaviour
                 {
                     CheckTouch(Input.GetTouch(0).position, "ended");
                 }
+                else if (Input.GetTouch(0).phase == TouchPhase.Canceled)
+                {
+                    touched = null;
+                }
             }
         }
         if (Application.platform == RuntimePlatform.WindowsEditor)

@@ -67,6 +67,9 @@ public class TeamSettings : SoundSource
         Vector2 touchPos = new Vector2(wp.x, wp.y);
         Collider2D col = Physics2D.OverlapPoint(touchPos);
 
+        // A press on empty space forgets the last button, so no release can tap it.
+        if (phase == "began")
+            touched = null;
         if (col != null)
         {
             if (phase == "began")

@@ -8,7 +8,7 @@ using UnityEngine;
 public class TurnTimeScript : MonoBehaviour
 {
     private float timeFinish, stopTime;
-    private bool isTurn;
+    private bool isTurn, heldOnPause;
     public int lastShown;
     private TextMesh turnTime;
     private Ball ball;
@@ -42,20 +42,21 @@ public class TurnTimeScript : MonoBehaviour
     
     /// <summary>
     /// On pause, the clock is held only during an AI turn; a human turn keeps counting in real
-    /// time.
+    /// time. Only a clock that was running is held, and only that one resumes.
     /// </summary>
     void OnApplicationPause(bool pauseStatus)
     {
         if (pauseStatus)
         {
-            if ((ball.turnP1 && ball.isP1AI) || (!ball.turnP1 && ball.isP2AI))
+            heldOnPause = isTurn && ((ball.turnP1 && ball.isP1AI) || (!ball.turnP1 && ball.isP2AI));
+            if (heldOnPause)
             {
                 stopTurn();
             }
         }
         else
         {
-            if ((ball.turnP1 && ball.isP1AI) || (!ball.turnP1 && ball.isP2AI))
+            if (heldOnPause)
             {
                 resumeTurn();
             }

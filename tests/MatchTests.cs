@@ -109,6 +109,11 @@ public class PhysicsEngineTests
         ELVERELPhysicsEngine.RigidBodyState walled = Simulate(bodies[0], new Vector2(6, 0), bodies[0]);
         // It meets the border after 1 unit and comes back behind where it started.
         Assert.InRange(walled.position.x, 0, 1.9f);
+
+        // Half a step into the replay, speed 2 has lost drag x speed x 0.0025.
+        bodies[0].drag = 4;
+        Simulate(bodies[0], new Vector2(-2, 0), bodies[0]);
+        Assert.Equal(-1.98f, engine.getRigidbodyState(engine.simulationStep / 2, bodies[0].rigidBodyIndex).velocity.x, 4);
     }
 }
 

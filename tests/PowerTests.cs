@@ -36,10 +36,10 @@ public class AITests
     }
 
     [Fact]
-    public void TheAIScoresAGoalAboveAnyOtherEndAndItsBallTakesTheKidnapperPower()
+    public void TheAIScoresAGoalAboveAnyOtherEndAndFollowsTheKidnapperAndMindControlPowers()
     {
         App.Start();
-        App.StartMatch(true);
+        Ball ball = App.StartMatch(true);
         AIScript ai = App.Find<AIScript>("AIBall");
         double centre = ai.fieldScore();
         ai.transform.position = new Vector3(-7.2f, 0.5f, -5);
@@ -58,6 +58,12 @@ public class AITests
         ai.GetComponent<PhysicsComponent>().start();
         App.WaitUntil(() => !ELVERELPhysicsEngine.getEngine("AIEngine").isWorking);
         Assert.True(target.GetComponent<PhysicsComponent>().disabled);
+
+        App.Pass(ball, 1);
+        ball.activePowerP2 = PowerInfo.MIND_CONTROL;
+        Vector3 red1 = App.Find("Red1").transform.position;
+        ball._playAI(5, 3, 0);
+        App.WaitUntil(() => App.Find("Red1").transform.position != red1, 3);
     }
 }
 

@@ -78,6 +78,19 @@ public class SignInTests
         App.Restart();
         Assert.False(Social.localUser.authenticated);
         Assert.True(App.Find<SpriteRenderer>("ButtonSignIn").enabled);
+
+        // A silent sign-in that fails offers the button again, as does a wait that signs in none.
+        App.Tap("ButtonSignIn");
+        ((PlayGamesLocalUser)Social.localUser).Refuses = true;
+        PlayGamesPlatform.Instance.SignOut();
+        App.Tap("SettingsButton", "ButtonBack");
+        Assert.True(App.Logged("sign-in failed"));
+        Assert.True(App.Find<SpriteRenderer>("ButtonSignIn").enabled);
+        PlayGamesServicesLogin login = App.Find<PlayGamesServicesLogin>("ButtonSignIn");
+        login.StartCoroutine(login.waitThenLogin());
+        App.Wait(0.1f);
+        Assert.False(App.Find<SpriteRenderer>("ButtonSignIn").enabled);
+        App.WaitUntil(() => App.Find<SpriteRenderer>("ButtonSignIn").enabled, 10);
     }
 }
 
@@ -161,6 +174,9 @@ public class CloudSaveTests
         Load();
         Assert.DoesNotContain("Saved Game Write: Success", App.LogSince(before));
         Assert.Equal(-30, DialogX);
+        PGSGeneral.WriteUpdatedScore();
+        App.Wait(0.2f);
+        Assert.Equal(GameData.getGameData(), Cloud());
 
         SetCloud(new Dictionary<string, int> { { "Gold", 999 } });
         Load();

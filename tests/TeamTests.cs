@@ -89,6 +89,15 @@ public class TeamSettingsTests
         App.Drag("Red5", -2.5f, -1.5f);
         foreach (string other in new[] { "Red1", "Red2", "Red3", "Red4" })
             Assert.True(Vector2.Distance(App.Find(other).transform.position, App.Find("Red5").transform.position) >= 1.75f - 1e-3f);
+        Vector3 red2 = App.Find("Red2").transform.position;
+        EngineHost.SetFinger(red2, TouchPhase.Began);
+        EngineHost.Frame();
+        EngineHost.SetFinger(red2 + Vector3.down, TouchPhase.Canceled);
+        EngineHost.Frame();
+        EngineHost.LiftFinger();
+        int before = EngineHost.Log.Count;
+        App.Wait(0.1f);
+        Assert.DoesNotContain(App.LogSince(before), l => l.Contains("Exception"));
         Vector3[] edited = Enumerable.Range(1, 5).Select(n => App.Find("Red" + n).transform.position).ToArray();
 
         App.Tap("ButtonYes");

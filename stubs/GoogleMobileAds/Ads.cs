@@ -1,6 +1,6 @@
 // Stand-in for the Google Mobile Ads plug-in (GoogleMobileAds.Api): a banner keeps whether it
 // is loaded and shown; an interstitial is loaded after LoadAd, and Show prints that it was
-// shown and uses it up. No ad is fetched.
+// shown and uses it up, as Destroy does. No ad is fetched.
 #if UNITY_5_3 || UNITY_5_3_OR_NEWER
 using UnityEngine;
 
@@ -73,6 +73,8 @@ namespace GoogleMobileAds.Api
             loaded = false;
             Debug.Log("ad: interstitial shown");
         }
+
+        public void Destroy() => loaded = false;
     }
 }
 #endif

@@ -1,7 +1,7 @@
 // Stand-in for the Google Play Games plug-in, a sign-in service with saved games. Sign-in
-// always succeeds with a local account; saved games keep each slot's bytes and played time in
-// memory. Every callback arrives on a later frame, as the plug-in delivers its results on the
-// main thread.
+// succeeds with a local account unless a test's own call has it refuse; saved games keep each
+// slot's bytes and played time in memory. Every callback arrives on a later frame, as the
+// plug-in delivers its results on the main thread.
 using System;
 using System.Collections.Generic;
 using GooglePlayGames.BasicApi;
@@ -55,13 +55,16 @@ namespace GooglePlayGames
     {
         public bool authenticated { get; internal set; }
 
+        /// <summary>Set only by a test: every sign-in then fails.</summary>
+        public bool Refuses { get; set; }
+
         public void Authenticate(Action<bool> callback, bool silent)
         {
             EngineHost.Later(() =>
             {
-                authenticated = true;
-                Debug.Log("Play Games: signed in" + (silent ? " silently" : ""));
-                callback(true);
+                authenticated = !Refuses;
+                Debug.Log(authenticated ? "Play Games: signed in" + (silent ? " silently" : "") : "Play Games: sign-in failed");
+                callback(authenticated);
             });
         }
     }
