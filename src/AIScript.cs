@@ -385,14 +385,14 @@ public class AIScript : SoundSource
 		Vector3 rightGateDown = rightGoalLowerBoundVector ();
 		Vector3 gateCenterLeft = (leftGateDown + leftGateUp) / 2;
 		Vector3 gateCenterRight = (rightGateDown + rightGateUp) / 2;
-		// diabluaz is about 17.39; at a distance of 17.39 from a goal center the term is (10)^2 =
+		// top is about 17.39; at a distance of 17.39 from a goal center the term is (10)^2 =
 		// 100, at half that distance 400.
-		float diabluaz = Mathf.Sqrt (302.48996f);
+		float top = Mathf.Sqrt (302.48996f);
         // Inverse square of distance to each goal: nearness to the left goal raises the score and
         // nearness to the right goal lowers it.
-        float lScore = (diabluaz) / Vector3.Distance (gateCenterLeft, transform.position) * 10;
+        float lScore = top / Vector3.Distance (gateCenterLeft, transform.position) * 10;
 		lScore *= lScore;
-		float rScore = (diabluaz) / Vector3.Distance (gateCenterRight, transform.position) * 10;
+		float rScore = top / Vector3.Distance (gateCenterRight, transform.position) * 10;
 		rScore *= rScore;
 		fScore += lScore;
 		fScore -= rScore;
@@ -459,50 +459,50 @@ public class AIScript : SoundSource
 	{
 		// Power 14 halves the owner's own goal mouth and power 11 makes the opponent's goal one
 		// and a half times as wide; left goal with both: 1 - 0.5 + 0.5 = 1.
-		float multiplayer = 1;
+		float multiplier = 1;
 		if (activePowerP1 == 14) {
-			multiplayer -= 0.5f;
+			multiplier -= 0.5f;
 		}
 		if (activePowerP2 == 11) {
-			multiplayer += 0.5f;
+			multiplier += 0.5f;
 		}
-		return new Vector3 (getLeftGoalLimit () + playerOriginPos.x, getUpperGoalLimit () * multiplayer + playerOriginPos.y);
+		return new Vector3 (getLeftGoalLimit () + playerOriginPos.x, getUpperGoalLimit () * multiplier + playerOriginPos.y);
 	}
 
 	public Vector3 leftGoalLowerBoundVector()
 	{
-		float multiplayer = 1;
+		float multiplier = 1;
 		if (activePowerP1 == 14) {
-			multiplayer -= 0.5f;
+			multiplier -= 0.5f;
 		}
 		if (activePowerP2 == 11) {
-			multiplayer += 0.5f;
+			multiplier += 0.5f;
 		}
-		return new Vector3 (getLeftGoalLimit () + playerOriginPos.x, getLowerGoalLimit () * multiplayer + playerOriginPos.y);
+		return new Vector3 (getLeftGoalLimit () + playerOriginPos.x, getLowerGoalLimit () * multiplier + playerOriginPos.y);
 	}
 
 	public Vector3 rightGoalUpperBoundVector()
 	{
-		float multiplayer = 1;
+		float multiplier = 1;
 		if (activePowerP2 == 14) {
-			multiplayer -= 0.5f;
+			multiplier -= 0.5f;
 		}
 		if (activePowerP1 == 11) {
-			multiplayer += 0.5f;
+			multiplier += 0.5f;
 		}
-		return new Vector3 (getRightGoalLimit () + playerOriginPos.x, getUpperGoalLimit () * multiplayer + playerOriginPos.y);
+		return new Vector3 (getRightGoalLimit () + playerOriginPos.x, getUpperGoalLimit () * multiplier + playerOriginPos.y);
 	}
 
 	public Vector3 rightGoalLowerBoundVector()
 	{
-		float multiplayer = 1;
+		float multiplier = 1;
 		if (activePowerP2 == 14) {
-			multiplayer -= 0.5f;
+			multiplier -= 0.5f;
 		}
 		if (activePowerP1 == 11) {
-			multiplayer += 0.5f;
+			multiplier += 0.5f;
 		}
-		return new Vector3 (getRightGoalLimit () + playerOriginPos.x, getLowerGoalLimit () * multiplayer + playerOriginPos.y);
+		return new Vector3 (getRightGoalLimit () + playerOriginPos.x, getLowerGoalLimit () * multiplier + playerOriginPos.y);
 	}
 
 	public static bool PointInTriangle(Vector3 p, Vector3 p0, Vector3 p1, Vector3 p2)

@@ -1365,10 +1365,10 @@ public class Ball : SoundSource {
         // These are the angles in degrees that each goal mouth fills as seen from the ball,
         // weighted by 10. A wider view of the left goal raises the score and a wider view of the
         // right goal lowers it.
-        float minANgle = Vector3.Angle ((leftUpperBound - ballPos), (leftLowerBound - ballPos)) * 10;
-        float maxAngle = Vector3.Angle ((rightUpperBound - ballPos), (rightLowerBound - ballPos)) * 10;
-        score += minANgle;
-        score -= maxAngle;
+        float leftAngle = Vector3.Angle ((leftUpperBound - ballPos), (leftLowerBound - ballPos)) * 10;
+        float rightAngle = Vector3.Angle ((rightUpperBound - ballPos), (rightLowerBound - ballPos)) * 10;
+        score += leftAngle;
+        score -= rightAngle;
         // Each piece of either team inside the triangle from the ball to a goal mouth counts as a
         // blocker, 200 points each. Blocking the right goal helps this score and blocking the left
         // goal hurts it.
@@ -1766,7 +1766,7 @@ public class Ball : SoundSource {
         AIBall.play (p1Players, p2Players, transform.position - playerOriginPos, transform.rotation, isFirstTurn, turnP1, activePowerP1, activePowerP2);
     }
 
-    public void _playAI (int player, int power, int direction) {
+    public void playAIAtOnce (int player, int power, int direction) {
         // A player index of -1 is mapped to piece 0.
         if (player == -1) {
             player = 0;
@@ -1817,14 +1817,14 @@ public class Ball : SoundSource {
     }
 
     public void playAI (int player, int power, int direction) {
-        StartCoroutine(__playAI (player, power, direction));
+        StartCoroutine(showThenPlayAI (player, power, direction));
     }
 
     /// <summary>
-    /// Does the same as _playAI, but first turns the piece to face the shot and shows the pointer.
+    /// Does the same as playAIAtOnce, but first turns the piece to face the shot and shows the pointer.
     /// It then waits one second before applying the velocity, so the move can be seen.
     /// </summary>
-    public IEnumerator __playAI (int player, int power, int direction) {
+    public IEnumerator showThenPlayAI (int player, int power, int direction) {
         if (player == -1) {
             player = 0;
         }
@@ -1952,11 +1952,11 @@ public class Ball : SoundSource {
     /// </summary>
     void OnCollision (PhysicsComponent self, PhysicsComponent other) {
         if (other == null) {
-            float ee = Vector2.Distance (Vector2.zero, self.getVelocity ()) * self.mass;
-            PlayBHP (ee / 15);
+            float energy = Vector2.Distance (Vector2.zero, self.getVelocity ()) * self.mass;
+            PlayBHP (energy / 15);
         } else if (other.name.StartsWith ("Blue")) {
-            float ie = Vector2.Distance (Vector2.zero, other.getVelocity ()) * other.mass + Vector2.Distance (Vector2.zero, self.getVelocity ()) * self.mass;
-            PlayBHP (ie / 15);
+            float energy = Vector2.Distance (Vector2.zero, other.getVelocity ()) * other.mass + Vector2.Distance (Vector2.zero, self.getVelocity ()) * self.mass;
+            PlayBHP (energy / 15);
             switch (activePowerP1) {
                 case 2:
                     p2PlayersGone.Add (other.GetComponent<Player> ());
@@ -1974,8 +1974,8 @@ public class Ball : SoundSource {
                     break;
             }
         } else if (other.name.StartsWith ("Red")) {
-            float le = Vector2.Distance (Vector2.zero, other.getVelocity ()) * other.mass + Vector2.Distance (Vector2.zero, self.getVelocity ()) * self.mass;
-            PlayBHP (le / 15);
+            float energy = Vector2.Distance (Vector2.zero, other.getVelocity ()) * other.mass + Vector2.Distance (Vector2.zero, self.getVelocity ()) * self.mass;
+            PlayBHP (energy / 15);
             switch (activePowerP2) {
                 case 2:
                     p1PlayersGone.Add (other.GetComponent<Player> ());

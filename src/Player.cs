@@ -212,12 +212,12 @@ public class Player : SoundSource
 
                     // Same drag length times 10 as the shot power in CheckTouch; the halo fades
                     // out as it nears the 3.3 shot threshold.
-                    float _x = Vector2.Distance(Vector2.zero, new Vector2(-(p.x - basePos.x), -(p.y - basePos.y)) * 10);
-                    if (_x < 3.3)
+                    float shotSpeed = Vector2.Distance(Vector2.zero, new Vector2(-(p.x - basePos.x), -(p.y - basePos.y)) * 10);
+                    if (shotSpeed < 3.3)
                     {
-                        // Equals 1 - _x/4, e.g. _x = 2 gives 0.5, and the halo is 0 at 3.3 and
+                        // Equals 1 - shotSpeed/4, e.g. shotSpeed = 2 gives 0.5, and the halo is 0 at 3.3 and
                         // beyond.
-                        haloAlpha = 1 - _x / 40 * 10;
+                        haloAlpha = 1 - shotSpeed / 40 * 10;
                     }
                     else
                     {

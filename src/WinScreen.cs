@@ -9,32 +9,32 @@ public class WinScreen : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        TextMesh[] cots = GetComponentsInChildren<TextMesh>();
-        for (int i = 0; i < cots.Length; i++)
+        TextMesh[] texts = GetComponentsInChildren<TextMesh>();
+        for (int i = 0; i < texts.Length; i++)
         {
-            if (cots[i].name == "PowerUnlockText")
+            if (texts[i].name == "PowerUnlockText")
             {
                 // An unlockedPower of 0 or less means nothing was unlocked, so the text is left
                 // empty.
                 if (GameResult.unlockedPower > 0)
                 {
-                    cots[i].text = PowerInfo.getPowerName(GameResult.unlockedPower) + " super power unlocked!";
+                    texts[i].text = PowerInfo.getPowerName(GameResult.unlockedPower) + " super power unlocked!";
                 }
                 else {
-                    cots[i].text = "";
+                    texts[i].text = "";
                 }
             }
-            if (cots[i].name == "ScoreRed")
+            if (texts[i].name == "ScoreRed")
             {
-                cots[i].text = GameResult.scoreRed.ToString();
+                texts[i].text = GameResult.scoreRed.ToString();
             }
-            if (cots[i].name == "ScoreBlue")
+            if (texts[i].name == "ScoreBlue")
             {
-                cots[i].text = GameResult.scoreBlue.ToString();
+                texts[i].text = GameResult.scoreBlue.ToString();
             }
-            if (cots[i].name == "RewardText")
+            if (texts[i].name == "RewardText")
             {
-                cots[i].text = "You've won " + GameResult.goldValue + " golds from this match!";
+                texts[i].text = "You've won " + GameResult.goldValue + " golds from this match!";
             }
         }
 

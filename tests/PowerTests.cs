@@ -62,7 +62,7 @@ public class AITests
         App.Pass(ball, 1);
         ball.activePowerP2 = PowerInfo.MIND_CONTROL;
         Vector3 red1 = App.Find("Red1").transform.position;
-        ball._playAI(5, 3, 0);
+        ball.playAIAtOnce(5, 3, 0);
         App.WaitUntil(() => App.Find("Red1").transform.position != red1, 3);
     }
 }
