@@ -160,7 +160,6 @@ public class Ball : SoundSource {
         }
         list = GameObject.FindGameObjectsWithTag ("Power Up");
         for (int i = 0; i < list.Length; i++) {
-            PowerUp pw = list [i].GetComponent<PowerUp> ();
             // Power buttons under the red bar belong to player 1. Every other button is given to
             // player 2.
             if (list [i].GetComponent<PowerUp> ().transform.parent.name == "RedPowersBar") {
@@ -2000,7 +1999,7 @@ public class Ball : SoundSource {
     /// </summary>
     void PlayBHW () {
         if (!whistle) {
-            audioSource.volume = (float)PlayerPrefs.GetInt ("FXSoundVolume", 5) * .1f;
+            audioSource.volume = PlayerPrefs.GetInt ("FXSoundVolume", FX_SOUND_VOLUME) * .1f;
             audioSource.clip = (AudioClip)ballHitWall [Random.Range (0, ballHitWall.Length)];
             audioSource.Play ();
         }
@@ -2008,7 +2007,7 @@ public class Ball : SoundSource {
 
     void PlayBHP (float energy) {
         if (!whistle) {
-            audioSource.volume = (float)PlayerPrefs.GetInt ("FXSoundVolume", 5) * .1f * energy;
+            audioSource.volume = PlayerPrefs.GetInt ("FXSoundVolume", FX_SOUND_VOLUME) * .1f * energy;
             audioSource.clip = (AudioClip)ballHitPlayer [Random.Range (0, ballHitPlayer.Length)];
             audioSource.Play ();
         }
@@ -2016,46 +2015,46 @@ public class Ball : SoundSource {
 
     void PlayCrowdWin () {
         // Crowd volume is two thirds of the effects setting. The default 5 gives about 0.33.
-        backgroundAudioSource.volume = (float)PlayerPrefs.GetInt ("FXSoundVolume", 5) * .1f *2f/3f;
+        backgroundAudioSource.volume = PlayerPrefs.GetInt ("FXSoundVolume", FX_SOUND_VOLUME) * .1f *2f/3f;
         backgroundAudioSource.clip = (AudioClip)crowdWin [Random.Range (0, crowdWin.Length)];
         backgroundAudioSource.Play ();
     }
 
     void PlayCrowdGoal () {
-        backgroundAudioSource.volume = (float)PlayerPrefs.GetInt ("FXSoundVolume", 5) * .1f*2f/3f;
+        backgroundAudioSource.volume = PlayerPrefs.GetInt ("FXSoundVolume", FX_SOUND_VOLUME) * .1f*2f/3f;
         backgroundAudioSource.clip = (AudioClip)crowdGoal [Random.Range (0, crowdGoal.Length)];
         backgroundAudioSource.Play ();
     }
 
     void PlayCrowdBoo () {
-        backgroundAudioSource.volume = (float)PlayerPrefs.GetInt ("FXSoundVolume", 5) * .1f*2f/3f;
+        backgroundAudioSource.volume = PlayerPrefs.GetInt ("FXSoundVolume", FX_SOUND_VOLUME) * .1f*2f/3f;
         backgroundAudioSource.clip = (AudioClip)crowdBoo [Random.Range (0, crowdBoo.Length)];
         backgroundAudioSource.Play ();
     }
 
     void PlayWhistleStart () {
-        audioSource.volume = (float)PlayerPrefs.GetInt ("FXSoundVolume", 5) * .1f;
+        audioSource.volume = PlayerPrefs.GetInt ("FXSoundVolume", FX_SOUND_VOLUME) * .1f;
         audioSource.clip = (AudioClip)whistleStart;
         audioSource.Play ();
     }
 
     void PlayWhistleEnd () {
         whistle = true;
-        audioSource.volume = (float)PlayerPrefs.GetInt ("FXSoundVolume", 5) * .1f;
+        audioSource.volume = PlayerPrefs.GetInt ("FXSoundVolume", FX_SOUND_VOLUME) * .1f;
         audioSource.clip = (AudioClip)whistleEnd;
         audioSource.Play ();
     }
 
     void PlayWhistleFault () {
         whistle = true;
-        audioSource.volume = (float)PlayerPrefs.GetInt ("FXSoundVolume", 5) * .1f;
+        audioSource.volume = PlayerPrefs.GetInt ("FXSoundVolume", FX_SOUND_VOLUME) * .1f;
         audioSource.clip = (AudioClip)whistleFault;
         audioSource.Play ();
     }
 
     public void PlayErrorSound () {
         if (!whistle) {
-            audioSource.volume = (float)PlayerPrefs.GetInt ("FXSoundVolume", 5) * .1f;
+            audioSource.volume = PlayerPrefs.GetInt ("FXSoundVolume", FX_SOUND_VOLUME) * .1f;
             audioSource.clip = (AudioClip)errorSound;
             audioSource.Play ();
         }

@@ -152,7 +152,7 @@ public class ELVERELPhysicsEngine : MonoBehaviour
         for (int i = 0; i < objects.Count; i++)
         {
             objects[i].component.wakeUp();
-            objects[i].position = (Vector2)objects[i].component.transform.position;
+            objects[i].position = objects[i].component.transform.position;
         }
 
         // State 0 is the starting layout, so getEndTime counts it as one step.
@@ -172,7 +172,6 @@ public class ELVERELPhysicsEngine : MonoBehaviour
 
     void startSimulation()
     {
-        DateTime now = DateTime.Now;
         calculate();
         isWorking = false;
     }

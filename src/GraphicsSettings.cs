@@ -3,7 +3,7 @@ using UnityEngine;
 public class GraphicsSettings : MonoBehaviour {
 
 	/// <summary>
-	/// Matches the literal default 1 given to every GraphicsQuality read below.
+	/// The GraphicsQuality index used while nothing is saved.
 	/// </summary>
 	public const int DEFAULT_GRAPHICS_QUALITY = 1;
 	
@@ -24,7 +24,7 @@ public class GraphicsSettings : MonoBehaviour {
 		qualityNames = QualitySettings.names;
 		// The stored value is an index into QualitySettings.names. With nothing saved, index 1 is
 		// shown.
-		textQuality.text = qualityNames[PlayerPrefs.GetInt("GraphicsQuality", 1)];
+		textQuality.text = qualityNames[PlayerPrefs.GetInt("GraphicsQuality", DEFAULT_GRAPHICS_QUALITY)];
 		
 	}
 	
@@ -71,13 +71,13 @@ public class GraphicsSettings : MonoBehaviour {
 					{
 						// Lowers by one, never below 0. Right raises by one, up to names.Length -
 						// 1.
-						if(PlayerPrefs.GetInt("GraphicsQuality", 1) > 0)
+						if(PlayerPrefs.GetInt("GraphicsQuality", DEFAULT_GRAPHICS_QUALITY) > 0)
 						{
-							PlayerPrefs.SetInt("GraphicsQuality",PlayerPrefs.GetInt("GraphicsQuality", 1) - 1);
+							PlayerPrefs.SetInt("GraphicsQuality",PlayerPrefs.GetInt("GraphicsQuality", DEFAULT_GRAPHICS_QUALITY) - 1);
 							// Written to storage at once, then shown and applied.
 							PlayerPrefs.Save();
-							textQuality.text = qualityNames[PlayerPrefs.GetInt("GraphicsQuality", 1)];
-							QualitySettings.SetQualityLevel(PlayerPrefs.GetInt("GraphicsQuality", 1));
+							textQuality.text = qualityNames[PlayerPrefs.GetInt("GraphicsQuality", DEFAULT_GRAPHICS_QUALITY)];
+							QualitySettings.SetQualityLevel(PlayerPrefs.GetInt("GraphicsQuality", DEFAULT_GRAPHICS_QUALITY));
 						}
 					}
 					break;
@@ -85,12 +85,12 @@ public class GraphicsSettings : MonoBehaviour {
 				case "ButtonRight":
 					if(touched.transform.parent.name == "ButtonQuality")
 					{
-						if(PlayerPrefs.GetInt("GraphicsQuality", 1) < qualityNames.Length - 1)
+						if(PlayerPrefs.GetInt("GraphicsQuality", DEFAULT_GRAPHICS_QUALITY) < qualityNames.Length - 1)
 						{
-							PlayerPrefs.SetInt("GraphicsQuality",PlayerPrefs.GetInt("GraphicsQuality", 1) + 1);
+							PlayerPrefs.SetInt("GraphicsQuality",PlayerPrefs.GetInt("GraphicsQuality", DEFAULT_GRAPHICS_QUALITY) + 1);
 							PlayerPrefs.Save();
-							textQuality.text = qualityNames[PlayerPrefs.GetInt("GraphicsQuality", 1)];
-							QualitySettings.SetQualityLevel(PlayerPrefs.GetInt("GraphicsQuality", 1));
+							textQuality.text = qualityNames[PlayerPrefs.GetInt("GraphicsQuality", DEFAULT_GRAPHICS_QUALITY)];
+							QualitySettings.SetQualityLevel(PlayerPrefs.GetInt("GraphicsQuality", DEFAULT_GRAPHICS_QUALITY));
 						}						
 					}
 					break;

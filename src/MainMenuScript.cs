@@ -32,7 +32,7 @@ public class MainMenuScript : SoundSource {
             GetComponentInChildren<SplashScript>().transform.position = new Vector3(-20, 0, -15);
         }
         veryFirstCallInApp = false;
-        QualitySettings.SetQualityLevel(PlayerPrefs.GetInt("GraphicsQuality", 1));
+        QualitySettings.SetQualityLevel(PlayerPrefs.GetInt("GraphicsQuality", GraphicsSettings.DEFAULT_GRAPHICS_QUALITY));
 		addToMenuSources ();
 		GeneralData.Scenes = new Stack ();
 		musicPlayer = (RandomMusicPlayer)GameObject.FindGameObjectWithTag ("Music Player").GetComponent<MonoBehaviour>();

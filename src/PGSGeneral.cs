@@ -69,7 +69,7 @@ public class PGSGeneral
 			
 			if (status == SavedGameRequestStatus.Success) {
 				currentGame = game;
-				((PlayGamesPlatform) PlayGamesPlatform.Instance).SavedGame.ReadBinaryData(game,readBinaryCallback);
+				PlayGamesPlatform.Instance.SavedGame.ReadBinaryData(game,readBinaryCallback);
 				
 		}};
 		
@@ -182,7 +182,7 @@ public class PGSGeneral
 			Debug.Log("(Lollygagger) Saved Game Read: " + status);
 			if (status == SavedGameRequestStatus.Success) {
 				currentGame = game;
-				((PlayGamesPlatform) PlayGamesPlatform.Instance).SavedGame.ReadBinaryData(game,readBinaryCallback);
+				PlayGamesPlatform.Instance.SavedGame.ReadBinaryData(game,readBinaryCallback);
 				
 			} 
 		}; 

@@ -201,7 +201,7 @@ public class Player : SoundSource
 
                     // Atan only covers -90 to 90 degrees, so the p.x test below picks which half
                     // the arrow and piece face.
-                    arrowAngle = 180 * Mathf.Atan((final.y - basePos.y) / (final.x - basePos.x)) / 3.1415927f;
+                    arrowAngle = 180 * Mathf.Atan((final.y - basePos.y) / (final.x - basePos.x)) / Mathf.PI;
                     
                     arrow.transform.position = new Vector3(arrowPos.x, arrowPos.y, -6);
                     arrow.transform.localScale = new Vector3(arrowScale * 4f / 10f, arrowScale * 4f / 10f, 0.1f);
@@ -264,7 +264,7 @@ public class Player : SoundSource
                 Vector3 c = (team == TEAM_1) ? ball.leftGoalLowerBoundVector() : ball.rightGoalLowerBoundVector();
                 c += new Vector3(0, 0.5f, 0);
                 Vector3 d = (team == TEAM_1) ? ball.leftGoalUpperBoundVector() : ball.rightGoalUpperBoundVector();
-                d += new Vector3(0, 0.5f, 0);;
+                d += new Vector3(0, 0.5f, 0);
                 Vector3 mid = (c + d) / 2;
                 if (Ball.PointInTriangle(self.position, ballRigidbody.position, c, d))
                 {
@@ -302,7 +302,7 @@ public class Player : SoundSource
                 // is 1 taller than the goal.
                 c += new Vector3(0, -0.5f, 0);
                 Vector3 d = (team == TEAM_1) ? ball.rightGoalUpperBoundVector() : ball.leftGoalUpperBoundVector();
-                d += new Vector3(0, 0.5f, 0);;
+                d += new Vector3(0, 0.5f, 0);
                 Vector3 mid = (c + d) / 2;
                 if (Ball.PointInTriangle(self.position, ballRigidbody.position, c, d))
                 {
@@ -414,7 +414,7 @@ public class Player : SoundSource
     void PlayPHP(float energy)
     {
         // FXSoundVolume 0..10 gives 0..1, times half the energy.
-        audioSource.volume = (PlayerPrefs.GetInt("FXSoundVolume", 5) * 0.1f) * (energy / 2);
+        audioSource.volume = (PlayerPrefs.GetInt("FXSoundVolume", FX_SOUND_VOLUME) * 0.1f) * (energy / 2);
         audioSource.clip = (AudioClip)ball.GetPHP();
         audioSource.Play();
     }

@@ -177,9 +177,7 @@ public class PowerUpsScript : SoundSource {
 				float time2 = Time.realtimeSinceStartup;
 					// Fling speed is distance over time, e.g. 0.5 units in 0.1 s gives 5 units per
 					// second.
-					float v = ((tPoint.y - touchOrigin.y)) / (time2 - time1); // m/s
-
-					velocity = v;
+					velocity = (tPoint.y - touchOrigin.y) / (time2 - time1); // m/s
 					
 				
 				}

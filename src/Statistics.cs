@@ -162,7 +162,7 @@ public class Statistics : MonoBehaviour
                 }
                 else
                 {
-                    velocity -= accel; ;
+                    velocity -= accel;
                 }
             }
         }
