@@ -68,7 +68,7 @@ public class AIPlayer : MonoBehaviour {
 		// value.
 		Vector2 normal = (self.position - ballRigidbody.position) / distance;
 		switch (activePower) {
-			case 8:
+			case PowerInfo.FORCE_FIELD:
 			// While the rival uses power 8, the AI is pushed away from the ball when closer than 2
 			// units.
 			if (distance < 2f) {
@@ -82,7 +82,7 @@ public class AIPlayer : MonoBehaviour {
 
 		// With power 13 active during the other side's turn, this AI stops dead on any contact and
 		// also stops the ball if it hit it.
-		if (team == TEAM_1 && ball.activePowerP1 == 13 && !ball.turnP1 || team == TEAM_2 && ball.activePowerP2 == 13 && ball.turnP1) {
+		if (team == TEAM_1 && ball.activePowerP1 == PowerInfo.HOLD_THE_LINE && !ball.turnP1 || team == TEAM_2 && ball.activePowerP2 == PowerInfo.HOLD_THE_LINE && ball.turnP1) {
 			if (other.component._name == "AIBall")
 				other.velocity = Vector2.zero;
 			self.velocity = Vector2.zero;

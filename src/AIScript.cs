@@ -269,7 +269,7 @@ public class AIScript : SoundSource
 		player++;
 		// With power 18 active for the side to move, indices 5..9 are also tried and address the
 		// opponent's pieces (index minus 5), so the search covers ten pieces instead of five.
-		if ((turnP1 && activePowerP1 == 18) || (!turnP1 && activePowerP2 == 18) ? player >= 10 : player >= 5) {
+		if ((turnP1 && activePowerP1 == PowerInfo.MIND_CONTROL) || (!turnP1 && activePowerP2 == PowerInfo.MIND_CONTROL) ? player >= 10 : player >= 5) {
 			player = 0;
 			direction++;
 			int directionsAmount = 14;
@@ -299,11 +299,11 @@ public class AIScript : SoundSource
 		transform.rotation = ballRot;
 		// Indices below 5 check the mover's own pieces for cancelation; indices 5..9 (power 18
 		// only) check the opponent's pieces.
-		if ((((turnP1 && activePowerP1 == 18) || (!turnP1 && activePowerP2 == 18)) && player < 5) || (!((turnP1 && activePowerP1 == 18) || (!turnP1 && activePowerP2 == 18)))) {
+		if ((((turnP1 && activePowerP1 == PowerInfo.MIND_CONTROL) || (!turnP1 && activePowerP2 == PowerInfo.MIND_CONTROL)) && player < 5) || (!((turnP1 && activePowerP1 == PowerInfo.MIND_CONTROL) || (!turnP1 && activePowerP2 == PowerInfo.MIND_CONTROL)))) {
 			if ((turnP1 && p1Players [player].canceled) || (!turnP1 && p2Players [player].canceled)) {
 				skip = true;
 			}
-		} else if ((turnP1 && activePowerP1 == 18) || (!turnP1 && activePowerP2 == 18)) {
+		} else if ((turnP1 && activePowerP1 == PowerInfo.MIND_CONTROL) || (!turnP1 && activePowerP2 == PowerInfo.MIND_CONTROL)) {
 			if (player >= 5) {
 				if ((turnP1 && p2Players [player - 5].canceled) || (!turnP1 && p1Players [player - 5].canceled)) {
 					skip = true;
@@ -325,7 +325,7 @@ public class AIScript : SoundSource
 		// index 0 shoots straight at the ball.
 		float[] directions = {0f, 5.625f, -5.625f, 11.25f, -11.25f, 22.5f, -22.5f, 45f, -45f, 90f, -90f, 135f, -135f, 180f, 2.8125f, -2.8125f, 8.4375f, -8.4375f, 16.875f, -16.875f, 33.75f, -33.75f, 67.5f, -67.5f, 112.5f, -112.5f, 157.5f, -157.5f};
 		Vector3 targetPosition;
-		if ((player >= 5 && ((turnP1 && activePowerP1 == 18) || (!turnP1 && activePowerP2 == 18)))) {
+		if ((player >= 5 && ((turnP1 && activePowerP1 == PowerInfo.MIND_CONTROL) || (!turnP1 && activePowerP2 == PowerInfo.MIND_CONTROL)))) {
 			targetPosition = this.transform.position - (turnP1 ? p2Players [player - 5].transform.position : p1Players [player - 5].transform.position);
 		}
 		else
@@ -337,19 +337,19 @@ public class AIScript : SoundSource
 		targetPosition = targetPosition / (Vector3.Distance (Vector3.zero, targetPosition));
 		Vector3 force = Quaternion.Euler (0, 0, directions [direction]) * (targetPosition * 20f);
 		// When the opponent holds power 6, every simulated shot is 2.5 times weaker.
-		if ((turnP1 && ball.activePowerP2 == 6) || (!turnP1 && ball.activePowerP1 == 6)) {
+		if ((turnP1 && ball.activePowerP2 == PowerInfo.SLOW_DOWN) || (!turnP1 && ball.activePowerP1 == PowerInfo.SLOW_DOWN)) {
 			force /= 2.5f;
 		}
 		if (turnP1) {
 			if ((player < 5)) {
 				p1Players [player].GetComponent<PhysicsComponent> ().changeVelocity (force);
-			} else if (activePowerP1 == 18) {
+			} else if (activePowerP1 == PowerInfo.MIND_CONTROL) {
 				p2Players[player - 5].GetComponent<PhysicsComponent>().changeVelocity (force);
 			}
 		} else {
 			if ((player < 5)) {
 				p2Players[player].GetComponent<PhysicsComponent>().changeVelocity (force);
-			} else if (activePowerP2 == 18) {
+			} else if (activePowerP2 == PowerInfo.MIND_CONTROL) {
 				p1Players[player - 5].GetComponent<PhysicsComponent>().changeVelocity (force);
 			}
 		}
@@ -460,10 +460,10 @@ public class AIScript : SoundSource
 		// Power 14 halves the owner's own goal mouth and power 11 makes the opponent's goal one
 		// and a half times as wide; left goal with both: 1 - 0.5 + 0.5 = 1.
 		float multiplier = 1;
-		if (activePowerP1 == 14) {
+		if (activePowerP1 == PowerInfo.SMALLER_GOAL) {
 			multiplier -= 0.5f;
 		}
-		if (activePowerP2 == 11) {
+		if (activePowerP2 == PowerInfo.BIGGER_GOAL) {
 			multiplier += 0.5f;
 		}
 		return new Vector3 (getLeftGoalLimit () + playerOriginPos.x, getUpperGoalLimit () * multiplier + playerOriginPos.y);
@@ -472,10 +472,10 @@ public class AIScript : SoundSource
 	public Vector3 leftGoalLowerBoundVector()
 	{
 		float multiplier = 1;
-		if (activePowerP1 == 14) {
+		if (activePowerP1 == PowerInfo.SMALLER_GOAL) {
 			multiplier -= 0.5f;
 		}
-		if (activePowerP2 == 11) {
+		if (activePowerP2 == PowerInfo.BIGGER_GOAL) {
 			multiplier += 0.5f;
 		}
 		return new Vector3 (getLeftGoalLimit () + playerOriginPos.x, getLowerGoalLimit () * multiplier + playerOriginPos.y);
@@ -484,10 +484,10 @@ public class AIScript : SoundSource
 	public Vector3 rightGoalUpperBoundVector()
 	{
 		float multiplier = 1;
-		if (activePowerP2 == 14) {
+		if (activePowerP2 == PowerInfo.SMALLER_GOAL) {
 			multiplier -= 0.5f;
 		}
-		if (activePowerP1 == 11) {
+		if (activePowerP1 == PowerInfo.BIGGER_GOAL) {
 			multiplier += 0.5f;
 		}
 		return new Vector3 (getRightGoalLimit () + playerOriginPos.x, getUpperGoalLimit () * multiplier + playerOriginPos.y);
@@ -496,10 +496,10 @@ public class AIScript : SoundSource
 	public Vector3 rightGoalLowerBoundVector()
 	{
 		float multiplier = 1;
-		if (activePowerP2 == 14) {
+		if (activePowerP2 == PowerInfo.SMALLER_GOAL) {
 			multiplier -= 0.5f;
 		}
-		if (activePowerP1 == 11) {
+		if (activePowerP1 == PowerInfo.BIGGER_GOAL) {
 			multiplier += 0.5f;
 		}
 		return new Vector3 (getRightGoalLimit () + playerOriginPos.x, getLowerGoalLimit () * multiplier + playerOriginPos.y);
@@ -555,14 +555,14 @@ public class AIScript : SoundSource
         if (other.component._name.StartsWith("AIBlue"))
         {
             // Power 2 stops and disables any opposing piece the ball hits.
-            if (activePowerP1 == 2) 
+            if (activePowerP1 == PowerInfo.DODGE_BALL) 
             {
 				other.velocity = Vector2.zero;
 				other.component.disable();
 			}
 			// Power 12 sends the ball back to its start when it touches an opposing piece during
 			// that side's turn.
-			if (activePowerP2 == 12)
+			if (activePowerP2 == PowerInfo.BURNING_MAN)
             {
 				if (turnP1)
                 {
@@ -573,12 +573,12 @@ public class AIScript : SoundSource
 		} 
         else if (other.component._name.StartsWith("AIRed"))
         {
-			if (activePowerP2 == 2)
+			if (activePowerP2 == PowerInfo.DODGE_BALL)
             {
 				other.velocity = Vector2.zero;
 				other.component.disable();
 			}
-			if (activePowerP1 == 12)
+			if (activePowerP1 == PowerInfo.BURNING_MAN)
             {
 				if (!turnP1)
                 {

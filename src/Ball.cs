@@ -323,7 +323,7 @@ public class Ball : SoundSource {
                     if (turnP1) {
                         // With power 18, the player whose turn it is can also flick the opponent's
                         // pieces.
-                        if (activePowerP1 == 18) {
+                        if (activePowerP1 == PowerInfo.MIND_CONTROL) {
                             foreach (Player p in p2Players) {
                                 p.playEnabled = true;
                             }
@@ -331,20 +331,20 @@ public class Ball : SoundSource {
                         // Powers 20, 9 and 10 are cleared here, before the shot. Only the effects
                         // started in addPower, such as animations and the rotation reset, carry
                         // over to the shot.
-                        if (activePowerP1 == 20 || activePowerP1 == 9 || activePowerP1 == 10) {
-                            activePowerP1 = 0;
+                        if (activePowerP1 == PowerInfo.ROYAL_ROAD || activePowerP1 == PowerInfo.MEXICAN_WALL || activePowerP1 == PowerInfo.BERLIN_WALL) {
+                            activePowerP1 = PowerInfo.NOTHING;
                         }
                         if (isP1AI) {
                             AIPlay ();
                         }
                     } else {
-                        if (activePowerP2 == 18) {
+                        if (activePowerP2 == PowerInfo.MIND_CONTROL) {
                             foreach (Player p in p1Players) {
                                 p.playEnabled = true;
                             }
                         }
-                        if (activePowerP2 == 20 || activePowerP2 == 9 || activePowerP2 == 10) {
-                            activePowerP2 = 0;
+                        if (activePowerP2 == PowerInfo.ROYAL_ROAD || activePowerP2 == PowerInfo.MEXICAN_WALL || activePowerP2 == PowerInfo.BERLIN_WALL) {
+                            activePowerP2 = PowerInfo.NOTHING;
                         }
                         if (isP2AI) {
                             AIPlay ();
@@ -370,7 +370,7 @@ public class Ball : SoundSource {
                     // While Gemini (15) is active for the side that just played, the turn does not
                     // pass and the power-used flag stays set, so that side shoots again without
                     // using another power.
-                    if ((turnP1 && activePowerP1 != 15) || (!turnP1 && activePowerP2 != 15)) {
+                    if ((turnP1 && activePowerP1 != PowerInfo.DOUBLE_TROUBLE) || (!turnP1 && activePowerP2 != PowerInfo.DOUBLE_TROUBLE)) {
                         powerUsedThisTurn = false;
                     }
                     AIPowerUsed = false;
@@ -381,7 +381,7 @@ public class Ball : SoundSource {
                         isFirstTurn = false;
                     } 
                     isFirstTurn2 = false;
-                    if ((turnP1 && activePowerP1 != 15) || (!turnP1 && activePowerP2 != 15)) {
+                    if ((turnP1 && activePowerP1 != PowerInfo.DOUBLE_TROUBLE) || (!turnP1 && activePowerP2 != PowerInfo.DOUBLE_TROUBLE)) {
                         turnP1 = !turnP1;
                     }
                     foreach (Player p in p1Players) {
@@ -410,16 +410,16 @@ public class Ball : SoundSource {
                     // pieces when the turn passes. The new side's fire is put out on its last
                     // remaining turn.
                     if (turnP1) {
-                        if (activePowerP2 == 12) {
+                        if (activePowerP2 == PowerInfo.BURNING_MAN) {
                             for (int i = 0; i < 5; i++) {
                                 p2Players[i].startFire();
                             }
-                        } else if (activePowerP2 == 13) {
+                        } else if (activePowerP2 == PowerInfo.HOLD_THE_LINE) {
                             for (int i = 0; i < 5; i++) {
                                 p2Players[i].shield();
                             }
                         }
-                        if (activePowerP1 == 12 && activePowerTimeP1 == 1) {
+                        if (activePowerP1 == PowerInfo.BURNING_MAN && activePowerTimeP1 == 1) {
                             for (int i = 0; i < 5; i++) {
                                 p1Players[i].stopFire();
                             }
@@ -428,16 +428,16 @@ public class Ball : SoundSource {
                         // waitForStabil branch, which starts the AI if needed.
                         StartCoroutine (waitForStability ());
                     } else {
-                        if (activePowerP1 == 12) {
+                        if (activePowerP1 == PowerInfo.BURNING_MAN) {
                             for (int i = 0; i < 5; i++) {
                                 p1Players[i].startFire();
                             }
-                        } else if (activePowerP1 == 13) {
+                        } else if (activePowerP1 == PowerInfo.HOLD_THE_LINE) {
                             for (int i = 0; i < 5; i++) {
                                 p1Players[i].shield();
                             }
                         }
-                        if (activePowerP2 == 12 && activePowerTimeP2 == 1) {
+                        if (activePowerP2 == PowerInfo.BURNING_MAN && activePowerTimeP2 == 1) {
                             for (int i = 0; i < 5; i++) {
                                 p2Players[i].stopFire();
                             }
@@ -550,20 +550,20 @@ public class Ball : SoundSource {
         // never picked.
         System.Random rand = new System.Random ();
         if (turnP1) {
-            if (activePowerP1 != 0) {
+            if (activePowerP1 != PowerInfo.NOTHING) {
                 return false;
             } else {
                 activePowerP1 = powerNo;
             }
         } else {
-            if (activePowerP2 != 0) {
+            if (activePowerP2 != PowerInfo.NOTHING) {
                 return false;
             } else {
                 activePowerP2 = powerNo;
             }
         }
         switch (powerNo) {
-            case 1:
+            case PowerInfo.SCRAMBLE:
                 //Someone should take random directions.
                 if (turnP1) {
                     activePowerTimeP1 = 1;
@@ -579,7 +579,7 @@ public class Ball : SoundSource {
                 }
                 backgroundAnimator.SetTrigger ("ScrambleTrigger");
                 break;
-            case 2:
+            case PowerInfo.DODGE_BALL:
                 //Kidnapper -> Someone should go next turn.
                 if (turnP1) {
                     activePowerTimeP1 = 2;
@@ -588,7 +588,7 @@ public class Ball : SoundSource {
                 }
                 ballBurnAnimator.SetTrigger ("Start");
                 break;
-            case 3:
+            case PowerInfo.SUMO:
                 //Big enlarges size. Bounce more. Bounce rigidbody less.
                 if (turnP1) {
                     activePowerTimeP1 = 2;
@@ -613,7 +613,7 @@ public class Ball : SoundSource {
                     }
                 }
                 break;
-            case 4:
+            case PowerInfo.WALL:
                 //Hawk -> 2 goalkeepers
                 if (turnP1) {
                     activePowerTimeP1 = 1;
@@ -676,7 +676,7 @@ public class Ball : SoundSource {
                     p2Players [indexes[1]].GetComponent<PhysicsComponent> ().changeVelocity (Vector2.zero);
                 }
                 break;
-            case 5:
+            case PowerInfo.REGROUP:
                 //Scatter -> Everybody comes at next turn and all powerups are canceled.
                 if (turnP1) {
                     activePowerTimeP1 = 1;
@@ -695,7 +695,7 @@ public class Ball : SoundSource {
                     }
                 }
                 break;
-            case 6:
+            case PowerInfo.SLOW_DOWN:
                 //Snail -> Everybody can only roll. Cancel all powers that can be used on those that cant be used.
                 if (turnP1) {
                     activePowerTimeP1 = 2;
@@ -716,7 +716,7 @@ public class Ball : SoundSource {
                     }
                 }
                 break;
-            case 7:
+            case PowerInfo.HALFLING:
                 //Light -> Everybody have lower mass at next turn.
                 if (turnP1) {
                     activePowerTimeP1 = 2;
@@ -741,7 +741,7 @@ public class Ball : SoundSource {
                     }
                 }
                 break;
-            case 8:
+            case PowerInfo.FORCE_FIELD:
                 //Kamikaze
                 if (turnP1) {
                     activePowerTimeP1 = 1;
@@ -750,7 +750,7 @@ public class Ball : SoundSource {
                 }
                 ballForceFieldAnimator.SetTrigger ("Start");
                 break;
-            case 9:
+            case PowerInfo.MEXICAN_WALL:
                 //Dolphin -> Ball gets an imaginary wall.
                 if (turnP1) {
                     activePowerTimeP1 = 1;
@@ -759,7 +759,7 @@ public class Ball : SoundSource {
                 }
                 backgroundAnimator.SetTrigger ("WallTrigger");
                 break;
-            case 10:
+            case PowerInfo.BERLIN_WALL:
                 if (turnP1) {
                     activePowerTimeP1 = 1;
                 } else {
@@ -768,7 +768,7 @@ public class Ball : SoundSource {
                 backgroundAnimator.SetTrigger ("WallTrigger");
                 //Owl -> Ball gets an imaginary wall.
                 break;
-            case 11:
+            case PowerInfo.BIGGER_GOAL:
                 //Ghost -> Goal going bigger.
                 if (turnP1) {
                     activePowerTimeP1 = 2;
@@ -798,7 +798,7 @@ public class Ball : SoundSource {
                     leftGoal.GetComponentInChildren<Animator> ().SetTrigger ("SmokeTrigger");
                 }
                 break;
-            case 12:
+            case PowerInfo.BURNING_MAN:
                 //Dragon -> While used, ball burns all players.
                 if (turnP1) {
                     activePowerTimeP1 = 2;
@@ -806,7 +806,7 @@ public class Ball : SoundSource {
                     activePowerTimeP2 = 2;
                 }
                 break;
-            case 13:
+            case PowerInfo.HOLD_THE_LINE:
                 //Conch -> Your all players get shield.
                 if (turnP1) {
                     activePowerTimeP1 = 1;
@@ -814,7 +814,7 @@ public class Ball : SoundSource {
                     activePowerTimeP2 = 1;
                 }
                 break;
-            case 14:
+            case PowerInfo.SMALLER_GOAL:
                 //Wyvern -> Your opponent goal shrinks.
                 if (turnP1) {
                     activePowerTimeP1 = 2;
@@ -843,7 +843,7 @@ public class Ball : SoundSource {
                     rightGoal.GetComponentInChildren<Animator> ().SetTrigger ("SmokeTrigger");
                 }
                 break;
-            case 15:
+            case PowerInfo.DOUBLE_TROUBLE:
                 //Gemini -> Goals count double.
                 if (turnP1) {
                     activePowerTimeP1 = 1;
@@ -852,7 +852,7 @@ public class Ball : SoundSource {
                 }
                 backgroundAnimator.SetTrigger ("X2Trigger");
                 break;
-            case 16:
+            case PowerInfo.SLEEP:
                 //Two-Headed -> 2 Player setout.
                 if (turnP1) {
                     activePowerTimeP1 = 1;
@@ -882,7 +882,7 @@ public class Ball : SoundSource {
                     p1Players [id2].sleep ();
                 }
                 break;
-            case 17:
+            case PowerInfo.KIDNAPPING:
                 //Win.
                 if (turnP1) {
                     activePowerTimeP1 = 2;
@@ -898,7 +898,7 @@ public class Ball : SoundSource {
                     p1Players [id].kidnap ();
                 }
                 break;
-            case 18:
+            case PowerInfo.MIND_CONTROL:
                 //Z -> Play both players.
                 if (turnP1) {
                     activePowerTimeP1 = 1;
@@ -917,7 +917,7 @@ public class Ball : SoundSource {
                     }
                 }
                 break;
-            case 19:
+            case PowerInfo.TIME_UP:
                 //Peace -> Gain more turn time.
                 if (turnP1) {
                     activePowerTimeP1 = 1;
@@ -926,7 +926,7 @@ public class Ball : SoundSource {
                 }
                 backgroundAnimator.SetTrigger ("TimeUpTrigger");
                 break;
-            case 20:
+            case PowerInfo.ROYAL_ROAD:
                 //Imp -> Play strongly.
                 if (turnP1) {
                     activePowerTimeP1 = 1;
@@ -959,23 +959,23 @@ public class Ball : SoundSource {
         int power = turnP1 ? activePowerP1 : activePowerP2;
         if (turnP1) {
             if ((--activePowerTimeP1) <= 0) {
-                activePowerP1 = 0;
+                activePowerP1 = PowerInfo.NOTHING;
             } else {
                 return;
             }
         } else {
             if ((--activePowerTimeP2) <= 0) {
-                activePowerP2 = 0;
+                activePowerP2 = PowerInfo.NOTHING;
             } else {
                 return;
             }
         }
 
         switch (power) {
-            case 1:
+            case PowerInfo.SCRAMBLE:
                 //Scramble -> Nothing.
                 break;
-            case 2:
+            case PowerInfo.DODGE_BALL:
                 //Kidnapper -> Someone appears.
                 ballBurnAnimator.SetTrigger ("Stop");
                 // Kidnapped pieces are reset to their starting spots before being shown again.
@@ -993,7 +993,7 @@ public class Ball : SoundSource {
                     p1PlayersGone.Clear ();
                 }
                 break;
-            case 3:
+            case PowerInfo.SUMO:
                 //Big -> Players get smaller.
                 if (turnP1) {
                     for (int i = 0; i < 5; i++) {
@@ -1011,16 +1011,16 @@ public class Ball : SoundSource {
                     }
                 }
                 break;
-            case 4:
+            case PowerInfo.WALL:
                 //Hawk -> Nothing.
                 break;
-            case 5:
+            case PowerInfo.REGROUP:
                 //Scatter -> Nothing.
                 break;
-            case 6:
+            case PowerInfo.SLOW_DOWN:
                 //Snail -> Nothing.
                 break;
-            case 7:
+            case PowerInfo.HALFLING:
                 //Light -> Players get normal.
                 if (turnP1) {
                     for (int i = 0; i < 5; i++) {
@@ -1038,17 +1038,17 @@ public class Ball : SoundSource {
                     }
                 }
                 break;
-            case 8:
+            case PowerInfo.FORCE_FIELD:
                 //Kamikaze -> Force field stops.
                 ballForceFieldAnimator.SetTrigger ("Stop");
                 break;
-            case 9:
+            case PowerInfo.MEXICAN_WALL:
                 //Dolphin -> Nothing.
                 break;
-            case 10:
+            case PowerInfo.BERLIN_WALL:
                 //Owl -> Nothing.
                 break;
-            case 11:
+            case PowerInfo.BIGGER_GOAL:
                 //Ghost -> Goal going normalize.
                 if (turnP1) {
                     rightGoal.transform.localScale = new Vector3 (rightGoal.transform.localScale.x, rightGoal.transform.localScale.y / 1.5f, rightGoal.transform.localScale.z);
@@ -1071,7 +1071,7 @@ public class Ball : SoundSource {
                     leftGoal.GetComponentInChildren<Animator> ().SetTrigger ("SmokeTrigger");
                 }
                 break;
-            case 12:
+            case PowerInfo.BURNING_MAN:
                 //Dragon -> Players backs to normal state.
                 if (turnP1) {
                     for (int i = 0; i < 5; i++) {
@@ -1083,10 +1083,10 @@ public class Ball : SoundSource {
                     }
                 }
                 break;
-            case 13:
+            case PowerInfo.HOLD_THE_LINE:
                 //Conch -> Nothing.
                 break;
-            case 14:
+            case PowerInfo.SMALLER_GOAL:
                 //Wyvern -> Goal going normalize.
                 if (turnP1) {
                     leftGoal.transform.localScale = new Vector3 (leftGoal.transform.localScale.x, leftGoal.transform.localScale.y * 1.5f, leftGoal.transform.localScale.z);
@@ -1108,10 +1108,10 @@ public class Ball : SoundSource {
                     rightGoal.GetComponentInChildren<Animator> ().SetTrigger ("SmokeTrigger");
                 }
                 break;
-            case 15:
+            case PowerInfo.DOUBLE_TROUBLE:
                 //Gemini -> Nothing.
                 break;
-            case 16:
+            case PowerInfo.SLEEP:
                 //Two-Headed -> Canceled players can play again.
                 if (turnP1) {
                     for (int i = 0; i < p2PlayersCanceled.Count; i++) {
@@ -1127,7 +1127,7 @@ public class Ball : SoundSource {
                     p1PlayersCanceled.Clear ();
                 }
                 break;
-            case 17:
+            case PowerInfo.KIDNAPPING:
                 //Win.
                 if (turnP1) {
                     for (int i = 0; i < p2PlayersGone.Count; i++) {
@@ -1143,13 +1143,13 @@ public class Ball : SoundSource {
                     p1PlayersGone.Clear ();
                 }
                 break;
-            case 18:
+            case PowerInfo.MIND_CONTROL:
                 //Z -> Nothing.
                 break;
-            case 19:
+            case PowerInfo.TIME_UP:
                 //Peace -> Nothing.
                 break;
-            case 20:
+            case PowerInfo.ROYAL_ROAD:
                 //Imp -> Nothing.
                 break;
         }
@@ -1521,10 +1521,10 @@ public class Ball : SoundSource {
     /// </summary>
     public Vector3 leftGoalUpperBoundVector () {
         float sizePlus = 1f;
-        if (activePowerP1 == 14) {
+        if (activePowerP1 == PowerInfo.SMALLER_GOAL) {
             sizePlus -= .5f;
         }
-        if (activePowerP2 == 11) {
+        if (activePowerP2 == PowerInfo.BIGGER_GOAL) {
             sizePlus += .5f;
         }
         return new Vector3 (getLeftGoalLimit () + playerOriginPos.x, getUpperGoalLimit () * sizePlus + playerOriginPos.y);
@@ -1532,10 +1532,10 @@ public class Ball : SoundSource {
 
     public Vector3 leftGoalLowerBoundVector () {
         float sizePlus = 1f;
-        if (activePowerP1 == 14) {
+        if (activePowerP1 == PowerInfo.SMALLER_GOAL) {
             sizePlus -= .5f;
         }
-        if (activePowerP2 == 11) {
+        if (activePowerP2 == PowerInfo.BIGGER_GOAL) {
             sizePlus += .5f;
         }
         return new Vector3 (getLeftGoalLimit () + playerOriginPos.x, getLowerGoalLimit () * sizePlus + playerOriginPos.y);
@@ -1543,10 +1543,10 @@ public class Ball : SoundSource {
 
     public Vector3 rightGoalUpperBoundVector () {
         float sizePlus = 1f;
-        if (activePowerP2 == 14) {
+        if (activePowerP2 == PowerInfo.SMALLER_GOAL) {
             sizePlus -= .5f;
         }
-        if (activePowerP1 == 11) {
+        if (activePowerP1 == PowerInfo.BIGGER_GOAL) {
             sizePlus += .5f;
         }
         return new Vector3 (getRightGoalLimit () + playerOriginPos.x, getUpperGoalLimit () * sizePlus + playerOriginPos.y);
@@ -1554,10 +1554,10 @@ public class Ball : SoundSource {
 
     public Vector3 rightGoalLowerBoundVector () {
         float sizePlus = 1f;
-        if (activePowerP2 == 14) {
+        if (activePowerP2 == PowerInfo.SMALLER_GOAL) {
             sizePlus -= .5f;
         }
-        if (activePowerP1 == 11) {
+        if (activePowerP1 == PowerInfo.BIGGER_GOAL) {
             sizePlus += .5f;
         }
         return new Vector3 (getRightGoalLimit () + playerOriginPos.x, getLowerGoalLimit () * sizePlus + playerOriginPos.y);
@@ -1634,102 +1634,102 @@ public class Ball : SoundSource {
 
         int rndm = Random.Range (0, 100);
         switch (powerNo) {
-            case 1://Scramble
+            case PowerInfo.SCRAMBLE://Scramble
                 if (rndm < 45 && angle > MAX_VELOCITY && playerCountBtwBallnGoal >= 2 && playerCountBehindBall > 0) {
                     return true;
                 }
                 break;
-            case 2://Kidnapper
+            case PowerInfo.DODGE_BALL://Kidnapper
                 if (rndm < 25) {
                     return true;
                 }
                 break;
-            case 3://Big
+            case PowerInfo.SUMO://Big
                 if (rndm < 60 && angleOpponent > MAX_VELOCITY && playerCountBtwBallnGoalOpponent < 3 && playerCountBehindBallOpponent > 0) {
                     return true;
                 }
                 break;
-            case 4://Hawk 
+            case PowerInfo.WALL://Hawk 
                 if (rndm < 30 && angleOpponent > 25 && playerCountBtwBallnGoalOpponent < 2 && playerCountBehindBallOpponent > 0) {
                     return true;
                 }
                 break;
-            case 5://Scatter
+            case PowerInfo.REGROUP://Scatter
                 if (rndm < 30 && playerCountBtwBallnGoalOpponent < 2 && playerCountBehindBallOpponent > 0 && playerCountBtwBallnGoal < 2) {
                     return true;
                 }
                 break;
-            case 6://Snail
+            case PowerInfo.SLOW_DOWN://Snail
                 if (rndm < 30 && angleOpponent > MAX_VELOCITY && playerCountBtwBallnGoalOpponent <= 1 && playerCountBehindBallOpponent > 0) {
                     return true;
                 }
                 break;
-            case 7://Light
+            case PowerInfo.HALFLING://Light
                 if (rndm < 30 && angle > MAX_VELOCITY && playerCountBtwBallnGoal > 2 && playerCountBehindBall > 0) {
                     return true;
                 }
                 break;
-            case 8://Kamikaze
+            case PowerInfo.FORCE_FIELD://Kamikaze
                 if (rndm < 30 && angle > MAX_VELOCITY && playerCountBtwBallnGoal > 2 && playerCountBehindBall > 0) {
                     return true;
                 }
                 break;
-            case 9://Dolphin
+            case PowerInfo.MEXICAN_WALL://Dolphin
                 if (rndm < 60 && distToGoOpponent > 500 && angleOpponent > 25  && playerCountBehindBallOpponent > 0) {
                     return true;
                 }
                 break;
-            case 10://Owl
+            case PowerInfo.BERLIN_WALL://Owl
                 if (rndm < 60 && distToGoOpponent > 500 && angleOpponent > 25  && playerCountBehindBallOpponent > 0) {
                     return true;
                 }
                 break;
-            case 11://Ghost
+            case PowerInfo.BIGGER_GOAL://Ghost
                 if (rndm < 30 && angle > 15 && playerCountBtwBallnGoal > 2 && playerCountBehindBall > 0) {
                     return true;
                 }
                 break;
-            case 12://Dragon
+            case PowerInfo.BURNING_MAN://Dragon
                 if (rndm < 30 && angleOpponent > MAX_VELOCITY && playerCountBehindBallOpponent > 0) {
                     return true;
                 }
                 break;
-            case 13://Conch
+            case PowerInfo.HOLD_THE_LINE://Conch
                 if (rndm < 30 && angleOpponent > MAX_VELOCITY && playerCountBehindBallOpponent > 0) {
                     return true;
                 }
                 break;
-            case 14://Wyvern
+            case PowerInfo.SMALLER_GOAL://Wyvern
                 if (rndm < 30 && angleOpponent > MAX_VELOCITY && playerCountBehindBallOpponent > 0) {
                     return true;
                 }
                 break;
-            case 15://Gemini
+            case PowerInfo.DOUBLE_TROUBLE://Gemini
                 if (rndm < 30 && playerCountBtwBallnGoal > 1 && playerCountBehindBall > 0) {
                     return true;
                 }
                 break;
-            case 16://Two-Headed
+            case PowerInfo.SLEEP://Two-Headed
                 if (rndm < 30 && angleOpponent > MAX_VELOCITY  && playerCountBehindBallOpponent > 0) {
                     return true;
                 }
                 break;
-            case 17://Win
+            case PowerInfo.KIDNAPPING://Win
                 if (rndm < 30 && angleOpponent > MAX_VELOCITY  && playerCountBehindBallOpponent > 0) {
                     return true;
                 }
                 break;
-            case 18://Z
+            case PowerInfo.MIND_CONTROL://Z
                 if (rndm > 30 && playerCountBtwBallnGoalOpponent > 2 && playerCountBehindBall == 0) {
                     return true;
                 }
                 break;
-            case 19://Peace
+            case PowerInfo.TIME_UP://Peace
                 if (rndm > 15) {
                     return true;
                 }
                 break;
-            case 20://Imp
+            case PowerInfo.ROYAL_ROAD://Imp
                 if (rndm < 30 && playerCountBtwBallnGoal > 1 && playerCountBehindBall > 0) {
                     return true;
                 }
@@ -1792,7 +1792,7 @@ public class Ball : SoundSource {
         Vector3 velocity = (Quaternion.Euler (0, 0, directions [direction] + (random * power * AIError [GameStartSettings.AILevel - 1]))) * (v * MAX_VELOCITY * (power / 3f));
         // When the opponent's Snail (6) is active, shots are 2.5 times slower. For example, speed
         // 20 becomes 8.
-        if ((turnP1 && activePowerP2 == 6) || (!turnP1 && activePowerP1 == 6)) {
+        if ((turnP1 && activePowerP2 == PowerInfo.SLOW_DOWN) || (!turnP1 && activePowerP1 == PowerInfo.SLOW_DOWN)) {
             velocity /= 2.5f;
         }
         if (turnP1) {
@@ -1800,13 +1800,13 @@ public class Ball : SoundSource {
             // power 18 is active. Otherwise the shot is dropped, but play() still runs.
             if (player < 5) {
                 p1Players [player].GetComponent<PhysicsComponent> ().changeVelocity (velocity);
-            } else if (activePowerP1 == 18) {
+            } else if (activePowerP1 == PowerInfo.MIND_CONTROL) {
                 p2Players [player - 5].GetComponent<PhysicsComponent> ().changeVelocity (velocity);
             }
         } else {
             if (player < 5) {
                 p2Players [player].GetComponent<PhysicsComponent> ().changeVelocity (velocity);
-            } else if (activePowerP2 == 18) {
+            } else if (activePowerP2 == PowerInfo.MIND_CONTROL) {
                 p1Players [player - 5].GetComponent<PhysicsComponent> ().changeVelocity (velocity);
             }
         }
@@ -1839,7 +1839,7 @@ public class Ball : SoundSource {
             Vector3 v;
             // Under power 18, indices 5 and above aim from an opponent piece. Without it they fall
             // through to this side's list, where an index of 5 or more is out of range.
-            if (player >= 5 && ((turnP1 && activePowerP1 == 18) || (!turnP1 && activePowerP2 == 18))) {
+            if (player >= 5 && ((turnP1 && activePowerP1 == PowerInfo.MIND_CONTROL) || (!turnP1 && activePowerP2 == PowerInfo.MIND_CONTROL))) {
                 v = transform.position - (turnP1 ? p2Players[player - 5].transform.position : p1Players[player - 5].transform.position);
             } else {
                 v = transform.position - (turnP1 ? p1Players[player].transform.position : p2Players[player].transform.position);
@@ -1858,7 +1858,7 @@ public class Ball : SoundSource {
                     p1Players[player].transform.rotation = new Quaternion();
                     p1Players[player].transform.Rotate(new Vector3(0, 0, velocity.x < 0 ? tetaF + 180 : tetaF));
                     p1Players[player].showPointer();
-                } else if (activePowerP1 == 18) {
+                } else if (activePowerP1 == PowerInfo.MIND_CONTROL) {
                     p2Players[player - 5].transform.rotation = new Quaternion();
                     p2Players[player - 5].transform.Rotate(new Vector3(0, 0, velocity.x < 0 ? tetaF + 180 : tetaF));
                     p2Players[player - 5].showPointer();
@@ -1868,13 +1868,13 @@ public class Ball : SoundSource {
                     p2Players[player].transform.rotation = new Quaternion();
                     p2Players[player].transform.Rotate(new Vector3(0, 0, velocity.x < 0 ? tetaF + 180 : tetaF));
                     p2Players[player].showPointer();
-                } else if (activePowerP2 == 18) {
+                } else if (activePowerP2 == PowerInfo.MIND_CONTROL) {
                     p1Players[player - 5].transform.rotation = new Quaternion();
                     p1Players[player - 5].transform.Rotate(new Vector3(0, 0, velocity.x < 0 ? tetaF + 180 : tetaF));
                     p1Players[player - 5].showPointer();
                 }
             }
-            if ((turnP1 && activePowerP2 == 6) || (!turnP1 && activePowerP1 == 6)) {
+            if ((turnP1 && activePowerP2 == PowerInfo.SLOW_DOWN) || (!turnP1 && activePowerP1 == PowerInfo.SLOW_DOWN)) {
                 velocity /= 2.5f;
             }
             // Every piece is locked during the one-second wait so that no touch can slip in before
@@ -1884,13 +1884,13 @@ public class Ball : SoundSource {
             if (turnP1) {
                 if (player < 5) {
                     p1Players[player].GetComponent<PhysicsComponent>().changeVelocity(velocity);
-                } else if (activePowerP1 == 18) {
+                } else if (activePowerP1 == PowerInfo.MIND_CONTROL) {
                     p2Players[player - 5].GetComponent<PhysicsComponent>().changeVelocity(velocity);
                 }
             } else {
                 if (player < 5) {
                     p2Players[player].GetComponent<PhysicsComponent>().changeVelocity(velocity);
-                } else if (activePowerP2 == 18) {
+                } else if (activePowerP2 == PowerInfo.MIND_CONTROL) {
                     p1Players[player - 5].GetComponent<PhysicsComponent>().changeVelocity(velocity);
                 }
             }
@@ -1914,13 +1914,13 @@ public class Ball : SoundSource {
     void collisionHandler (ELVERELPhysicsEngine.ELVERELRigidBody self, ELVERELPhysicsEngine.ELVERELRigidBody other) {
         if (other.component._name.StartsWith ("Blue")) {
             switch (activePowerP1) {
-                case 2:
+                case PowerInfo.DODGE_BALL:
                     other.velocity = Vector2.zero;
                     other.component.disable ();
                     break;
             }
             switch (activePowerP2) {
-                case 12:
+                case PowerInfo.BURNING_MAN:
                     if (turnP1) {
                         self.velocity = Vector2.zero;
                         self.position = playerOriginPos;
@@ -1929,13 +1929,13 @@ public class Ball : SoundSource {
             }
         } else if (other.component._name.StartsWith ("Red")) {
             switch (activePowerP2) {
-                case 2:
+                case PowerInfo.DODGE_BALL:
                     other.velocity = Vector2.zero;
                     other.component.disable ();
                     break;
             }
             switch (activePowerP1) {
-                case 12:
+                case PowerInfo.BURNING_MAN:
                     if (!turnP1) {
                         self.velocity = Vector2.zero;
                         self.position = playerOriginPos;
@@ -1957,13 +1957,13 @@ public class Ball : SoundSource {
             float energy = Vector2.Distance (Vector2.zero, other.getVelocity ()) * other.mass + Vector2.Distance (Vector2.zero, self.getVelocity ()) * self.mass;
             PlayBHP (energy / 15);
             switch (activePowerP1) {
-                case 2:
+                case PowerInfo.DODGE_BALL:
                     p2PlayersGone.Add (other.GetComponent<Player> ());
                     other.GetComponent<Player> ().kidnap ();
                     break;
             }
             switch (activePowerP2) {
-                case 12:
+                case PowerInfo.BURNING_MAN:
                     if (turnP1) {
                         GetComponent<TrailRenderer> ().enabled = false;
                         transform.position = playerOriginPos;
@@ -1976,13 +1976,13 @@ public class Ball : SoundSource {
             float energy = Vector2.Distance (Vector2.zero, other.getVelocity ()) * other.mass + Vector2.Distance (Vector2.zero, self.getVelocity ()) * self.mass;
             PlayBHP (energy / 15);
             switch (activePowerP2) {
-                case 2:
+                case PowerInfo.DODGE_BALL:
                     p1PlayersGone.Add (other.GetComponent<Player> ());
                     other.GetComponent<Player> ().kidnap ();
                     break;
             }
             switch (activePowerP1) {
-                case 12:
+                case PowerInfo.BURNING_MAN:
                     if (!turnP1) {
                         GetComponent<TrailRenderer> ().enabled = false;
                         transform.position = playerOriginPos;

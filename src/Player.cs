@@ -242,13 +242,13 @@ public class Player : SoundSource
         Vector2 unit = (self.position - ballRigidbody.position) / distance;
         switch (activePower)
         {
-            case 8:
+            case PowerInfo.FORCE_FIELD:
                 if(distance < 2) {
                     self.component.applyForce(unit * 20);
                 }
                 break;
-            case 9:
-            case 10:
+            case PowerInfo.MEXICAN_WALL:
+            case PowerInfo.BERLIN_WALL:
                 // Powers 9 and 10 push a rival piece that is past the ball back toward its own
                 // side.
                 if(team == TEAM_1 && self.position.x > ball.center.x) {
@@ -258,7 +258,7 @@ public class Player : SoundSource
                     self.component.applyForce(Vector3.right * 20);
                 }
                 break;
-            case 20:
+            case PowerInfo.ROYAL_ROAD:
                 // Power 20 builds a triangle from the ball to the goal mouth, raised by 0.5, and
                 // pushes pieces inside it up or down out of the way.
                 Vector3 c = (team == TEAM_1) ? ball.leftGoalLowerBoundVector() : ball.rightGoalLowerBoundVector();
@@ -288,7 +288,7 @@ public class Player : SoundSource
         Vector2 unit = (self.position - ballRigidbody.position) / distance;
         switch (activePower)
         {
-            case 10:
+            case PowerInfo.BERLIN_WALL:
                 if(team == TEAM_1 && self.position.x > ball.center.x) {
                     self.component.applyForce(Vector3.left * 20);
                 }
@@ -296,7 +296,7 @@ public class Player : SoundSource
                     self.component.applyForce(Vector3.right * 20);
                 }
                 break;
-            case 20:
+            case PowerInfo.ROYAL_ROAD:
                 Vector3 c = (team == TEAM_1) ? ball.rightGoalLowerBoundVector() : ball.leftGoalLowerBoundVector();
                 // Unlike the rival case, the lower corner here is lowered by 0.5, so this triangle
                 // is 1 taller than the goal.
@@ -347,8 +347,8 @@ public class Player : SoundSource
             {
                 // Rival power 6 cuts the shot to 40%, e.g. 20 becomes 8.
                 if (
-                    (team == TEAM_1 && ball.activePowerP2 == 6) ||
-                    (team == TEAM_2 && ball.activePowerP1 == 6)
+                    (team == TEAM_1 && ball.activePowerP2 == PowerInfo.SLOW_DOWN) ||
+                    (team == TEAM_2 && ball.activePowerP1 == PowerInfo.SLOW_DOWN)
                 )
                     temp /= 2.5f;
                 GetComponent<PhysicsComponent>().changeVelocity(temp);
@@ -393,7 +393,7 @@ public class Player : SoundSource
     private void collisionHandler(ELVERELRigidBody self, ELVERELRigidBody other)
     {
         // Power 13 freezes this piece and the ball on contact, only during the other team's turn.
-        if((team == TEAM_1 && ball.activePowerP1 == 13 && !ball.turnP1) || (team == TEAM_2 && ball.activePowerP2 == 13 && ball.turnP1)) {
+        if((team == TEAM_1 && ball.activePowerP1 == PowerInfo.HOLD_THE_LINE && !ball.turnP1) || (team == TEAM_2 && ball.activePowerP2 == PowerInfo.HOLD_THE_LINE && ball.turnP1)) {
             if (other.component._name == "Ball") {
                 other.velocity = Vector2.zero;
             }

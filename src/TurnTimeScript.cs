@@ -70,8 +70,8 @@ public class TurnTimeScript : MonoBehaviour
 
     public void startTurn()
     {
-        if (ball.turnP1 && ball.activePowerP2 == 19
-           || !ball.turnP1 && ball.activePowerP1 == 19)
+        if (ball.turnP1 && ball.activePowerP2 == PowerInfo.TIME_UP
+           || !ball.turnP1 && ball.activePowerP1 == PowerInfo.TIME_UP)
         {
             // Rival power 19 halves the turn, using integer division, so a turn of 15 gives 7.
             lastShown = GameStartSettings.turnTime/2;
