@@ -36,7 +36,7 @@ public class AITests
     }
 
     [Fact]
-    public void TheAIScoresAGoalAboveAnyOtherEndAndFollowsTheKidnapperAndMindControlPowers()
+    public void TheAIScoresAGoalAboveAnyOtherEndAndFollowsTheDodgeballAndMindControlPowers()
     {
         App.Start();
         Ball ball = App.StartMatch(true);
@@ -53,7 +53,7 @@ public class AITests
         target.transform.position = new Vector3(1.5f, 0, -5);
         foreach (GameObject o in EngineHost.Live.Where(o => o.name.StartsWith("AIRed") || (o.name.StartsWith("AIBlue") && o != target)))
             o.transform.position = new Vector3(o.transform.position.x, -4, -5);
-        ai.activePowerP1 = 2;
+        ai.activePowerP1 = PowerInfo.DODGE_BALL;
         ai.GetComponent<PhysicsComponent>().changeVelocity(new Vector2(6, 0));
         ai.GetComponent<PhysicsComponent>().start();
         App.WaitUntil(() => !ELVERELPhysicsEngine.getEngine("AIEngine").isWorking);
